@@ -1,0 +1,12 @@
+namespace VirtualWaiter.ViewModels
+{
+    /// <summary>
+    /// Empty view model; it adds no state beyond BaseViewModel.
+    /// </summary>
+    public class TestViewModel : BaseViewModel
+    {
+        public TestViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using VirtualWaiter.Helpers;
+using VirtualWaiter.Models.QuickType;
+
+namespace VirtualWaiter.ViewModels
+{
+    /// <summary>
+    /// Has no state or behavior yet.
+    /// </summary>
+    public class UserGiftsViewModel
+    {
+        public UserGiftsViewModel()
+        {
+        }
+    }
+}
