@@ -1,8 +1,5 @@
 using System;
-using FFImageLoading.Forms;
 using Xamarin.Forms;
-using PelviTro.Behaviors;
-using PelviTro.Controls;
 
 namespace PelviTro.Controls
 {
@@ -21,7 +18,8 @@ namespace PelviTro.Controls
 
         public enum KeyboardEnum
         {
-            CHAT, DEFAULT, EMAIL, NUMERIC, PLAIN, TELEPHONE, TEXT, URL
+            CHAT, DEFAULT, EMAIL, NUMERIC, PLAIN, TELEPHONE, TEXT, URL,
+            Email = EMAIL, Numeric = NUMERIC, Telephone = TELEPHONE, Text = TEXT
         }
 
         public enum CapitalizeType

@@ -1,4 +1,3 @@
-using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 

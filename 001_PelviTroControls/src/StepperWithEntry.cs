@@ -1,4 +1,3 @@
-using FFImageLoading.Svg.Forms;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;

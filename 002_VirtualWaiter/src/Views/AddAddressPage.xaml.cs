@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using VirtualWaiter.Models;
 using VirtualWaiter.ViewModels;
-using PelviTro.Controls;
 
 namespace VirtualWaiter.Views
 {

@@ -6,7 +6,6 @@ using VirtualWaiter.ViewModels;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PelviTro.Controls;
 
 namespace VirtualWaiter.Views
 {

@@ -1,9 +1,7 @@
 using System;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms;
-using PelviTro.BLL;
 using Xamarin.Essentials;
-using PelviTro.Controls;
 
 namespace VirtualWaiter.Views
 {

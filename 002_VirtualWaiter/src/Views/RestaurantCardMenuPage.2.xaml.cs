@@ -1,7 +1,6 @@
 using PancakeView = Xamarin.Forms.PancakeView.PancakeView;
 using System;
 using PanCardView.Controls;
-using PelviTro.Enums;
 using Xamarin.Essentials;
 using VirtualWaiter.Enum;
 using Xamarin.Forms;
@@ -18,10 +17,6 @@ using VirtualWaiter.Storage;
 using VirtualWaiter.ViewModels;
 using VirtualWaiter.Views.ScanQr;
 using VirtualWaiter.Views.Templates;
-using PelviTro.CustomDialogs;
-using PelviTro.Dialogs;
-using PelviTro.Models;
-using PelviTro.Dialogs.CustomModals;
 using VirtualWaiter.Controls;
 using TestTopRestaurantMenu;
 

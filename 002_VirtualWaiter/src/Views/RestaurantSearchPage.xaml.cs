@@ -4,7 +4,6 @@ using VirtualWaiter.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PelviTro.Controls;
 using Xamarin.Essentials;
 
 namespace VirtualWaiter.Views

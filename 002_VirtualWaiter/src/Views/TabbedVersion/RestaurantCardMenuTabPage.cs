@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PelviTro.Controls;
 using Xamarin.Forms;
 using VirtualWaiter.ViewModels;
 using VirtualWaiter.Models.QuickType;

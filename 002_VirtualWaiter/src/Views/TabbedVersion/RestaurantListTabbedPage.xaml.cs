@@ -7,7 +7,6 @@ using VirtualWaiter.ViewModels;
 using VirtualWaiter.ViewModels.Resources;
 using ZXing.Net.Mobile.Forms;
 using System.Security.Principal;
-using PelviTro;
 using System.Linq.Expressions;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
