@@ -87,7 +87,7 @@ namespace VirtualWaiter
                     // This uses the user read before any guest login. On a first start, when no
                     // user is stored yet, no subscription is made here even if GuestLogin
                     // succeeds.
-                    DependencyService.Get<ISubscribe>().SubscribeToNotifications(user.ID.ToString());
+                    DependencyService.Get<ISubscribe>().SubscribeToNotifications(user.UserId.ToString());
                 }
             }
             catch (Exception e)

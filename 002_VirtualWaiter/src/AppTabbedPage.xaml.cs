@@ -2,7 +2,6 @@ using System;
 using VirtualWaiter.ViewModels;
 using VirtualWaiter.Views;
 using VirtualWaiter.Views.TabbedVersion;
-using VirtualWaiter.Views.TaskPages;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;

@@ -6,7 +6,6 @@ using VirtualWaiter.Interfaces;
 using VirtualWaiter.Models;
 using VirtualWaiter.Models.SQLite;
 using VirtualWaiter.ViewModels;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace VirtualWaiter.Helpers

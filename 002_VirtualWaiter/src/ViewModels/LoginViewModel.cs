@@ -5,7 +5,6 @@ using VirtualWaiter.Helpers;
 using VirtualWaiter.Interfaces;
 using VirtualWaiter.Models;
 using VirtualWaiter.Models.QuickType;
-using VirtualWaiter.Services;
 using VirtualWaiter.Views;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
@@ -13,7 +12,6 @@ using VirtualWaiter.Popups;
 using Xamarin.Essentials;
 using SQLite;
 using VirtualWaiter.Models.SQLite;
-using VirtualWaiter.Models.HttpConnection;
 
 namespace VirtualWaiter.ViewModels
 {

@@ -9,8 +9,6 @@ using System.Threading.Tasks;
 using VirtualWaiter.Views;
 using System.ComponentModel;
 using System.Linq;
-using PelviTro.Common;
-using static VirtualWaiter.ViewModels.CartViewModel;
 using System.Web;
 using Xamarin.Essentials;
 

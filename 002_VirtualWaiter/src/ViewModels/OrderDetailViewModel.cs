@@ -11,7 +11,6 @@ using VirtualWaiter.Models;
 using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Popups;
 using VirtualWaiter.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace VirtualWaiter.ViewModels

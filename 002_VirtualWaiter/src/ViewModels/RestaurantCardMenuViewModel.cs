@@ -1,4 +1,3 @@
-using PanCardView;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -54,6 +54,21 @@ namespace VirtualWaiter.ViewModels
 
         public event EventHandler<EventArgs> FilterChanged;
 
+        public RestaurantListTabViewModel()
+        {
+            Items = new ObservableCollection<RestaurantModel>();
+            AllItems = new ObservableCollection<RestaurantModel>();
+            ButtonCommand = new Command(p => ShowSearchBar());
+            ItemSelectedCommand = new Command(p => ExecuteItemSelectedCommand(p));
+            GoToSearchPageCommand = new Command(p => ExecuteGoToSearchPageCommand(p));
+            RefreshCommand = new Command(p => ExecutRefreshCommand(p));
+            // The title bar starts as the search bar's Unfocused handler leaves it, with the gray
+            // underline the search page restores.
+            IsHeaderVisible = true;
+            IsSearchButtonVisible = true;
+            Underline = Color.Gray;
+        }
+
         public bool OnlyWithDelivery
         {
             get => Xamarin.Essentials.Preferences.Get("OnlyWithDelivery", 0) == 1;

@@ -87,6 +87,8 @@ namespace VirtualWaiter.ViewModels
             }
         }
 
+        private Color underline;
+
         public new Color Underline
         {
             get => underline;
@@ -119,6 +121,21 @@ namespace VirtualWaiter.ViewModels
         public System.Windows.Input.ICommand GoToSearchPageCommand { get; protected set; }
         public System.Windows.Input.ICommand RefreshCommand { get; protected set; }
         public event EventHandler<EventArgs> FilterChanged;
+
+        public RestaurantListViewModel()
+        {
+            Items = new System.Collections.ObjectModel.ObservableCollection<RestaurantModel>();
+            AllItems = new System.Collections.ObjectModel.ObservableCollection<RestaurantModel>();
+            ButtonCommand = new Command(p => ShowSearchBar());
+            ItemSelectedCommand = new Command(p => ExecuteItemSelectedCommand(p));
+            GoToSearchPageCommand = new Command(p => ExecuteGoToSearchPageCommand(p));
+            RefreshCommand = new Command(p => ExecutRefreshCommand(p));
+            // The title bar starts as the search bar's Unfocused handler leaves it, with the gray
+            // underline the search page restores.
+            IsHeaderVisible = true;
+            IsSearchButtonVisible = true;
+            Underline = Color.Gray;
+        }
 
         private void ShowSearchBar()
         {

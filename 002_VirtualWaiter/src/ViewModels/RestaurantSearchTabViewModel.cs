@@ -57,6 +57,18 @@ namespace VirtualWaiter.ViewModels
             }
         }
 
+        string searchText;
+
+        public string SearchText
+        {
+            get => searchText;
+            set
+            {
+                searchText = value;
+                OnPropertyChanged(nameof(SearchText));
+            }
+        }
+
         #endregion
 
         #region Commands

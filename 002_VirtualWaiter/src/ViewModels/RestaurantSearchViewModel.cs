@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
-using Rg.Plugins.Popup.Services;
 using VirtualWaiter.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -55,6 +54,18 @@ namespace VirtualWaiter.ViewModels
             {
                 placemark = value;
                 OnPropertyChanged(nameof(Placemark));
+            }
+        }
+
+        string searchText;
+
+        public string SearchText
+        {
+            get => searchText;
+            set
+            {
+                searchText = value;
+                OnPropertyChanged(nameof(SearchText));
             }
         }
 

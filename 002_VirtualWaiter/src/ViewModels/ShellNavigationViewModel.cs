@@ -5,7 +5,6 @@ using VirtualWaiter.Helpers;
 using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Services;
 using VirtualWaiter.Views;
-using VirtualWaiter.Views.WaiterCalls;
 using Xamarin.Forms;
 
 namespace VirtualWaiter.ViewModels

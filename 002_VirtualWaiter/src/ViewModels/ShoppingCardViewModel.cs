@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Input;
 using VirtualWaiter.Helpers;
 using VirtualWaiter.Models;
-using VirtualWaiter.Models.SQLite;
 using VirtualWaiter.Views;
 using Xamarin.Forms;
 namespace VirtualWaiter.ViewModels

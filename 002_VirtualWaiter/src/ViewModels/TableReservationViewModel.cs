@@ -8,7 +8,6 @@ using VirtualWaiter.Helpers;
 using VirtualWaiter.Models;
 using VirtualWaiter.Models.QuickType;
 using Xamarin.Forms;
-using static Xamarin.Essentials.Permissions;
 
 namespace VirtualWaiter.ViewModels
 {

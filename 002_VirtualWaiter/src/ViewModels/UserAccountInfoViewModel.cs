@@ -9,10 +9,8 @@ using VirtualWaiter.Models;
 using VirtualWaiter.Models.SQLite;
 using Xamarin.Forms;
 using VirtualWaiter.Views;
-using Xamarin.Essentials;
 using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Popups;
-using Rg.Plugins.Popup.Services;
 
 namespace VirtualWaiter.ViewModels
 {

@@ -1,5 +1,4 @@
 using VirtualWaiter.Helpers;
-using VirtualWaiter.Models.QuickType;
 
 namespace VirtualWaiter.ViewModels
 {

@@ -8,9 +8,7 @@ using VirtualWaiter.Models;
 using VirtualWaiter.Models.SQLite;
 using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Popups;
-using Rg.Plugins.Popup.Services;
 
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace VirtualWaiter.ViewModels

@@ -1,9 +1,7 @@
 using System.Windows.Input;
 using VirtualWaiter.Helpers;
 using VirtualWaiter.Models;
-using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace VirtualWaiter.ViewModels

@@ -3,7 +3,6 @@ using VirtualWaiter.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using VirtualWaiter.Helpers;
-using VirtualWaiter.Classes.Database;
 using System.Linq;
 
 namespace VirtualWaiter.Views

@@ -12,6 +12,7 @@ namespace VirtualWaiter.Views
         public RestaurantListPage()
         {
             InitializeComponent();
+            viewModel.FilterChanged += async (s, e) => await viewModel.Search();
         }
 
         protected async override void OnAppearing()

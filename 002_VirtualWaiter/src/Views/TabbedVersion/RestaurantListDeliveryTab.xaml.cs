@@ -13,6 +13,7 @@ namespace VirtualWaiter.Views.TabbedVersion
         public RestaurantListDeliveryTab()
         {
             InitializeComponent();
+            viewModel.FilterChanged += async (s, e) => await viewModel.Search();
         }
 
         /// <summary>
