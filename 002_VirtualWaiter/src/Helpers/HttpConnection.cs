@@ -25,8 +25,8 @@ namespace VirtualWaiter.Helpers
         /// first.
         /// </summary>
         public  string CurrentApiUrl { get; protected set; }
-        public  string PanelApiUrl { get; protected set; } = @"https://panel.dine-app.example";
-        public  string MainApiUrl { get; protected set; } = @"https://panel.dine-app.example";
+        public  string PanelApiUrl { get; protected set; } = WithHostName("panel");
+        public  string MainApiUrl { get; protected set; } = WithHostName("panel");
 
         /// <summary>
         /// Milliseconds passed to CancelAfter, so POST and PUT calls give up after 30 seconds. GET
@@ -38,7 +38,10 @@ namespace VirtualWaiter.Helpers
         /// this text.
         /// </summary>
         readonly string badResponseMessage = ShellNavigationViewModel.GetResource("oops");
-        readonly string baseApiUrl = @"https://dine-app.example";
+        /// <summary>
+        /// The VIRTUALWAITER_BASE_URL setting replaces the base address when it is set.
+        /// </summary>
+        static readonly string baseApiUrl = Environment.GetEnvironmentVariable("VIRTUALWAITER_BASE_URL") ?? @"https://dine-app.example";
         /// <summary>
         /// Replaces the Authorization header for all later requests on this instance, including
         /// those already built but not yet sent.
@@ -59,8 +62,13 @@ namespace VirtualWaiter.Helpers
 
         public void SetCurrentApiUrl(string hostName)
         {
-            CurrentApiUrl = baseApiUrl.Insert(8, hostName + ".");
+            CurrentApiUrl = WithHostName(hostName);
         }
+
+        /// <summary>
+        /// Puts the host name in front of the base address's host, after its "://".
+        /// </summary>
+        static string WithHostName(string hostName) => baseApiUrl.Insert(baseApiUrl.IndexOf("://") + 3, hostName + ".");
 
         /// <summary>
         /// delivery is sent as the number given, with no check on it. The response body is parsed
