@@ -10,17 +10,9 @@ namespace VirtualWaiter
     public partial class AppShell : Shell
     {
         /// <summary>
-        /// Assigned twice: InitializeComponent sets it for its own bindings, then the constructor
-        /// replaces it with a fresh instance.
+        /// Set by InitializeComponent, which also makes it the shell's BindingContext.
         /// </summary>
         private ShellNavigationViewModel viewModel;
-
-        public AppShell()
-        {
-            InitializeComponent();
-            viewModel = new ShellNavigationViewModel();
-            BindingContext = viewModel;
-        }
 
         /// <summary>
         /// Builds the whole shell in code; pages load lazily through ContentTemplate.
@@ -79,8 +71,8 @@ namespace VirtualWaiter
             FlyoutBackgroundColor = (Color)Application.Current.Resources["StaticPrimaryColor"];
             Title = "VirtualWaiter";
             BindingContext = viewModel;
-            FlyoutHeaderTemplate = new DataTemplate(LoadFlyoutHeaderTemplate);
-            ItemTemplate = new DataTemplate(LoadItemTemplate);
+            FlyoutHeaderTemplate = new DataTemplate(LoadDataTemplate);
+            ItemTemplate = new DataTemplate(new f { parentValues = new object[] { this } }.LoadDataTemplate);
 
             var restaurantItem = new MyFlyoutItem { Icon = "map_marker.svg", Route = "restaurantList" };
             restaurantItem.SetDynamicResource(BaseShellItem.TitleProperty, "restaurantChoose");

@@ -6,6 +6,8 @@ using FFImageLoading.Forms;
 namespace VirtualWaiter {
     public partial class AppShell : Shell {
         private sealed partial class f {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one menu card per item; the bindings resolve against the item's Title,
             /// Subtitle and Icon, so those names must match the bound item type.

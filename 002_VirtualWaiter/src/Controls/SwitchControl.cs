@@ -1,4 +1,3 @@
-using FFImageLoading.Forms;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

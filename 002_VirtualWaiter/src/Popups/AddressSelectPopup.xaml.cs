@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Animations;
 
 using System;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Linq;
 using VirtualWaiter.Helpers;
 using VirtualWaiter.Models;
 using VirtualWaiter.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,13 +2,11 @@ using System;
 
 using VirtualWaiter.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using PelviTro.Controls;
 using PelviTro.Converters;
 
 namespace VirtualWaiter.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderDetailPage : ContentPage
     {
         /// <summary>
@@ -16,11 +14,6 @@ namespace VirtualWaiter.Views
         /// BindingContext and the pay button's explicit binding source are set.
         /// </summary>
         private OrderDetailViewModel viewModel;
-
-        public OrderDetailPage()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -197,7 +190,7 @@ namespace VirtualWaiter.Views
                 SeparatorVisibility = SeparatorVisibility.None,
                 VerticalScrollBarVisibility = ScrollBarVisibility.Never,
                 Header = header,
-                ItemTemplate = new DataTemplate(LoadOrderedDishTemplate),
+                ItemTemplate = new DataTemplate(new OrderListTemplate { page = this }.LoadDataTemplate),
                 Footer = footer
             };
             orderedDishesList.SetBinding(ListView.ItemsSourceProperty, "OrderedDishes");

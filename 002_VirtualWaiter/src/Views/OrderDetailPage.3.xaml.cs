@@ -7,8 +7,6 @@ namespace VirtualWaiter.Views
 {
     public partial class OrderDetailPage : ContentPage
     {
-        global::VirtualWaiter.ViewModels.OrderDetailViewModel viewModel;
-
         // Item template of the order list: count, name, price and additions of each ordered item.
         private sealed class OrderListTemplate
         {

@@ -1,7 +1,5 @@
 using System;
-using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms;
-using Xamarin.Essentials;
 
 namespace VirtualWaiter.Views
 {

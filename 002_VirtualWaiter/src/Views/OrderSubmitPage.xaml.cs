@@ -1,11 +1,7 @@
 using System;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Essentials;
-using Xamarin.Forms.PancakeView;
 using VirtualWaiter.Models.QuickType;
-using VirtualWaiter.Services;
 using VirtualWaiter.ViewModels;
 
 namespace VirtualWaiter.Views
@@ -16,6 +12,7 @@ namespace VirtualWaiter.Views
         public OrderSubmitPage()
         {
             InitializeComponent();
+            dishesList.ItemTemplate = new DataTemplate(CreateOrderItemCell);
             ShellNavigationViewModel.DoNotRefresh = true;
         }
 

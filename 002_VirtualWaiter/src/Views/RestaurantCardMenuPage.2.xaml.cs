@@ -1,24 +1,10 @@
 using PancakeView = Xamarin.Forms.PancakeView.PancakeView;
 using System;
-using PanCardView.Controls;
-using Xamarin.Essentials;
-using VirtualWaiter.Enum;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FFImageLoading.Forms;
 using VirtualWaiter.Helpers;
-using VirtualWaiter.ModalPages;
 using VirtualWaiter.Models;
-using VirtualWaiter.Models.ModalsObjects;
-using VirtualWaiter.Models.RequestModels;
-using VirtualWaiter.Models.ResponseModels;
-using VirtualWaiter.Service;
-using VirtualWaiter.Storage;
 using VirtualWaiter.ViewModels;
-using VirtualWaiter.Views.ScanQr;
-using VirtualWaiter.Views.Templates;
-using VirtualWaiter.Controls;
-using TestTopRestaurantMenu;
 
 namespace VirtualWaiter.Views
 {
@@ -59,7 +45,7 @@ namespace VirtualWaiter.Views
             needSelectRestaurantView = new NeedSelectRestaurantView();
 
             // Page
-            SetBinding(TitleProperty, "RestaurantName");
+            this.SetBinding(TitleProperty, "RestaurantName");
             Shell.SetNavBarHasShadow(this, false);
             Style = (Style)Application.Current.Resources["PageStyle"];
             BindingContext = viewModel;
@@ -133,10 +119,7 @@ namespace VirtualWaiter.Views
             Zakladki.SelectionChanged += Zakladki_SelectionChanged;
             Zakladki.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
             Zakladki.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-            var tabTemplateLoader = new TabItemTemplate();
-            var tabTemplate = new DataTemplate(tabTemplateLoader.LoadDataTemplate);
-            tabTemplateLoader.parentValues = new object[] { tabTemplate, Zakladki, mainGrid, this };
-            tabTemplateLoader.root = this;
+            var tabTemplate = CreateChipTemplate();
             Zakladki.ItemTemplate = tabTemplate;
             mainGrid.Children.Add(Zakladki);
 
@@ -151,10 +134,7 @@ namespace VirtualWaiter.Views
             Kategorie.SelectionChanged += Kategorie_SelectionChanged;
             Kategorie.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
             Kategorie.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-            var categoryTemplateLoader = new CategoryItemTemplate();
-            var categoryTemplate = new DataTemplate(categoryTemplateLoader.LoadDataTemplate);
-            categoryTemplateLoader.parentValues = new object[] { categoryTemplate, Kategorie, mainGrid, this };
-            categoryTemplateLoader.root = this;
+            var categoryTemplate = CreateCategoryTabTemplate();
             Kategorie.ItemTemplate = categoryTemplate;
             mainGrid.Children.Add(Kategorie);
 
@@ -164,10 +144,7 @@ namespace VirtualWaiter.Views
             ListTest.HasUnevenRows = true;
             ListTest.ItemTapped += ListTest_ItemTapped;
             ListTest.SetBinding(ListView.ItemsSourceProperty, "ListOfDishesForCurrentCategory");
-            var dishTemplateLoader = new DishItemTemplate();
-            var dishTemplate = new DataTemplate(dishTemplateLoader.LoadDataTemplate);
-            dishTemplateLoader.parentValues = new object[] { dishTemplate, ListTest, mainGrid, this };
-            dishTemplateLoader.root = this;
+            var dishTemplate = CreateMenuItemTemplate();
             ListTest.ItemTemplate = dishTemplate;
             mainGrid.Children.Add(ListTest);
 

@@ -1,12 +1,9 @@
 using VirtualWaiter.Controls;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace VirtualWaiter.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RestaurantCardMenuPage : ContentPage
     {
         /// <summary>

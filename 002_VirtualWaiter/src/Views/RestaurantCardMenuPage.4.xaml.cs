@@ -1,13 +1,10 @@
 using FFImageLoading.Forms;
-using Rg.Plugins.Popup.Pages;
 using VirtualWaiter.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using PelviTro.Controls;
 
 namespace VirtualWaiter.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RestaurantCardMenuPage : ContentPage
     {
         public RestaurantCardMenuPage(RestaurantCardMenuViewModel viewModel)

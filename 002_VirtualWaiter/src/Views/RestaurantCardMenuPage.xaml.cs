@@ -3,15 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 using System.Linq;
 using System.Timers;
 using Xamarin.Forms;
 
 using VirtualWaiter.Models;
 using VirtualWaiter.Models.QuickType;
-using VirtualWaiter.Models.QuickType.Dish_model;
-using VirtualWaiter.Services;
 using VirtualWaiter.ViewModels;
 using VirtualWaiter.Helpers;
 using PelviTro.Converters;

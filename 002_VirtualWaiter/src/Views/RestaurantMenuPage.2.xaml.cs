@@ -1,14 +1,11 @@
 using VirtualWaiter.Controls;
 using VirtualWaiter.ViewModels;
-using VirtualWaiter.ViewModels.ViewItems;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using PelviTro.Controls;
 using PelviTro.Converters;
 
 namespace VirtualWaiter.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RestaurantMenuPage : ContentPage
     {
         private RestaurantMenuViewModel viewModel;
@@ -16,13 +13,6 @@ namespace VirtualWaiter.Views
         private CommandListView listView;
         private SvgButton shoppingCart;
         private NeedSelectRestaurantView needSelectRestaurantView;
-
-        public RestaurantMenuPage()
-        {
-            // All controls and the view model are created here, so fields stay null before this
-            // call.
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code; children added later to mainGrid draw on top, so the cart
@@ -210,8 +200,8 @@ namespace VirtualWaiter.Views
             headerGrid.Children.Add(nextButton);
 
             listView.Header = new ContentView { Content = headerGrid };
-            listView.GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderCell);
-            listView.ItemTemplate = new DataTemplate(CreateDishCell);
+            listView.GroupHeaderTemplate = CreateHeaderTemplate();
+            listView.ItemTemplate = new DataTemplate(CreateMenuItemCell);
             mainGrid.Children.Add(listView);
 
             // Empty list message

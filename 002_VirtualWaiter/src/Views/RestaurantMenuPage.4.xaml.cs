@@ -2,9 +2,7 @@ using System;
 using VirtualWaiter.ViewModels;
 using VirtualWaiter.Models;
 using System.Collections.Concurrent;
-using Plugin.SharedTransitions;
 using VirtualWaiter.Helpers;
-using VirtualWaiter.Constant;
 using Newtonsoft.Json;
 using FFImageLoading.Forms;
 using PelviTro.Controls;
@@ -14,15 +12,9 @@ using Xamarin.Forms.Xaml;
 
 namespace VirtualWaiter.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\RestaurantMenuPage.xaml")]
     public partial class RestaurantMenuPage : ContentPage
     {        
-        public RestaurantMenuPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks in the page's own resources first, then the application's; the application lookup
         /// throws when the key is absent there too.

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
-using ZXing.Net.Mobile.Forms;
-using Plugin.SharedTransitions;
 using VirtualWaiter.Controls;
-using PanCardView.Processors;
 using VirtualWaiter.Views;
 using VirtualWaiter.Models;
-using PanCardView;
-using PanCardView.EventArgs;
 using VirtualWaiter.ViewModels;
 
 namespace VirtualWaiter.Views.TabbedVersion
@@ -17,7 +11,6 @@ namespace VirtualWaiter.Views.TabbedVersion
     /// <summary>
     /// Menu Tab Page containing all items as cards stacked on one-another (like in Tinder)
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RestaurantCardMenuTabPage : ContentPage
     {
         private readonly List<Color> _colorStack = new List<Color>
@@ -31,11 +24,6 @@ namespace VirtualWaiter.Views.TabbedVersion
             Color.FromRgb(255, 4, 128),
             Color.FromRgb(20, 186, 242),
         };
-
-        public RestaurantCardMenuTabPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Template for a single tag: a rounded frame colored by its selection state, showing the tag title

@@ -1,27 +1,15 @@
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using VirtualWaiter.Models;
-using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Helpers;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.Markup;
-using Xamarin.CommunityToolkit.ObjectModel;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms.Xaml.Diagnostics;
 using FFImageLoading.Forms;
 using PelviTro.Controls;
 
 namespace VirtualWaiter.Views.TabbedVersion
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RestaurantCardMenuTabPage : ContentPage
     {
-        public RestaurantCardMenuTabPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed class MenuItemTemplate
         {
             private readonly RestaurantCardMenuTabPage page;

@@ -12,6 +12,8 @@ namespace VirtualWaiter.Views.TabbedVersion
     {
         private sealed partial class cf
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one menu card in code; every binding resolves against the card's item, so the
             /// item must expose ImageSource, Name, Description, ActivePromotion, OldPrice and

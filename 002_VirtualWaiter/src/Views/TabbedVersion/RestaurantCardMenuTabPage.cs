@@ -6,9 +6,6 @@ using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.Views;
 using Newtonsoft.Json;
 using VirtualWaiter.Models;
-using PanCardView;
-using PanCardView.EventArgs;
-using Xamarin.CommunityToolkit.UI.Views;
 using VirtualWaiter.Controls;
 
 
@@ -45,7 +42,7 @@ namespace VirtualWaiter.Views.TabbedVersion
 			List = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PanCardView.CoverFlowView>(this, "List");
 			switchButton = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PelviTro.Controls.SvgButton>(this, "switchButton");
 			shoppingCart = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PelviTro.Controls.SvgButton>(this, "shoppingCart");
-			needSelectRestaurantView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::VirtualWaiter.Controls.NeedSelectRestaurantView>(this, "needSelectRestaurantView");
+			needSelectRestaurantView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::VirtualWaiter.Views.NeedSelectRestaurantView>(this, "needSelectRestaurantView");
 		}
 
 		private DataTemplate CreateCategoryTemplate()

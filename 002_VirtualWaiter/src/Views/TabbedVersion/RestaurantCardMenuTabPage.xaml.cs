@@ -8,7 +8,6 @@ using VirtualWaiter.Models;
 using VirtualWaiter.Models.QuickType;
 using VirtualWaiter.ViewModels;
 using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelviTro.Controls;
@@ -26,6 +25,11 @@ namespace VirtualWaiter.Views.TabbedVersion
         public RestaurantCardMenuTabPage()
         {
             InitializeComponent();
+            // The item templates are built in code by the other parts of this page.
+            Tags.ItemTemplate = CreateTagTemplate();
+            Kategorie.ItemTemplate = CreateCategoryTemplate();
+            listView.GroupHeaderTemplate = new DataTemplate(LoadHeaderCell);
+            listView.ItemTemplate = new DataTemplate(new MenuItemTemplate(this).LoadDataTemplate);
 
             // The handler captures this page, so the static event keeps the page alive for the
             // lifetime of DatabaseHelper.
