@@ -26,6 +26,8 @@ namespace Xamarin.Forms
             Device.PlatformServices = new PlatformServices();
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
+            // The accent of the Material light theme that the activities use.
+            Color.SetAccent(Color.FromHex("#009688"));
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             // Renderers from [assembly: ExportRenderer] and services from [assembly: Dependency].
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });

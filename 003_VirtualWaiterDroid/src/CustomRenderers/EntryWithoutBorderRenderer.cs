@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
-using VirtualWaiter.Controls;
+using PelviTro.Controls;
 using VirtualWaiter.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

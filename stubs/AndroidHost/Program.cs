@@ -1,0 +1,27 @@
+// The phone: starts the app as Android does, then prints the screen after every command read from
+// standard input.
+using System;
+
+namespace AndroidHost
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            var phone = Phone.Start();
+            Console.WriteLine(phone.Screen());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (line.Trim() == "quit")
+                    break;
+                if (line.Trim().Length == 0)
+                    continue;
+                Console.WriteLine("> " + line);
+                Console.WriteLine(phone.Do(line));
+                if (phone.IsClosed)
+                    break;
+            }
+        }
+    }
+}
