@@ -18,6 +18,7 @@ namespace Android.OS
         readonly LooperContext context;
         int queued;
         int requests;
+        long started;
 
         Looper()
         {
@@ -29,7 +30,10 @@ namespace Android.OS
                     listener.Subscribe(new Observer<System.Collections.Generic.KeyValuePair<string, object>>(e =>
                     {
                         if (e.Key.EndsWith(".Start"))
+                        {
                             Interlocked.Increment(ref requests);
+                            Interlocked.Increment(ref started);
+                        }
                         else if (e.Key.EndsWith(".Stop"))
                             Interlocked.Decrement(ref requests);
                     }));
@@ -39,6 +43,11 @@ namespace Android.OS
         }
 
         public bool IsCurrentThread => Thread.CurrentThread == thread;
+
+        /// <summary>
+        /// Counts every piece of work ever started: posted work, async void methods and requests.
+        /// </summary>
+        public long WorkStarted => Interlocked.Read(ref started);
 
         /// <summary>
         /// Work posted, async void methods started on this thread and HTTP requests still running.
@@ -53,6 +62,7 @@ namespace Android.OS
         public void Post(Action action)
         {
             Interlocked.Increment(ref queued);
+            Interlocked.Increment(ref started);
             queue.Add(action);
         }
 
@@ -115,7 +125,11 @@ namespace Android.OS
 
             public override void Send(SendOrPostCallback d, object state) => looper.Send(() => { d(state); return 0; });
 
-            public override void OperationStarted() => Interlocked.Increment(ref operations);
+            public override void OperationStarted()
+            {
+                Interlocked.Increment(ref operations);
+                Interlocked.Increment(ref looper.started);
+            }
 
             public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 

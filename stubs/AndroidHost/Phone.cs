@@ -207,15 +207,15 @@ namespace AndroidHost
         {
             for (var round = 0; round < 5; round++)
             {
-                var loads = looper.Send(() =>
+                var startedWork = looper.Send(() =>
                 {
+                    var before = looper.WorkStarted;
                     screen = Draw();
-                    var started = screen.WebViews.Where(w => w.Source is UrlWebViewSource source && (!loaded.TryGetValue(w, out var url) || url != source.Url)).ToList();
-                    started.ForEach(Load);
-                    return started.Count;
+                    var loads = screen.WebViews.Where(w => w.Source is UrlWebViewSource source && (!loaded.TryGetValue(w, out var url) || url != source.Url)).ToList();
+                    loads.ForEach(Load);
+                    return looper.WorkStarted != before;
                 });
-                Thread.Sleep(20);
-                if (loads == 0 && looper.IsIdle)
+                if (!startedWork)
                     break;
                 WaitIdle();
             }

@@ -10,6 +10,8 @@ namespace AndroidHost
         {
             var phone = Phone.Start();
             Console.WriteLine(phone.Screen());
+            // A blank line ends each screen.
+            Console.WriteLine();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -19,6 +21,7 @@ namespace AndroidHost
                     continue;
                 Console.WriteLine("> " + line);
                 Console.WriteLine(phone.Do(line));
+                Console.WriteLine();
                 if (phone.IsClosed)
                     break;
             }

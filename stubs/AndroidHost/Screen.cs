@@ -59,6 +59,8 @@ namespace AndroidHost
                 Line(0, "== " + page.Title + " ==");
             foreach (var toolbarItem in page.ToolbarItems)
                 Numbered(0, "toolbar: " + toolbarItem.Text, new Usable { Element = toolbarItem, Tap = ((IMenuItemController)toolbarItem).Activate });
+            if (page is ZXing.Net.Mobile.Forms.ZXingScannerPage)
+                Line(0, "(camera: point it at a QR code)");
             if (page is ContentPage content && content.Content != null)
                 Render(content.Content, 0, false);
             else if (!(page is ContentPage))
@@ -116,12 +118,21 @@ namespace AndroidHost
                         Numbered(depth, labelText, Tap(label));
                     else if (!string.IsNullOrWhiteSpace(labelText))
                         Line(depth, labelText);
+                    // Links inside the text: spans with their own tap recognizers.
+                    foreach (var span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
+                        if (enabled)
+                            Numbered(depth, "link: " + span.Text, new Usable
+                            {
+                                Element = span,
+                                Tap = () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(r => r.SendTapped(label))
+                            });
                     return;
                 case Button button:
+                    var buttonText = string.IsNullOrEmpty(button.Text) ? "(" + CellImageName(button) + ")" : button.Text;
                     if (enabled)
-                        Numbered(depth, "button: " + button.Text, new Usable { Element = button, Tap = ((IButtonController)button).SendClicked });
+                        Numbered(depth, "button: " + buttonText, new Usable { Element = button, Tap = ((IButtonController)button).SendClicked });
                     else
-                        Line(depth, "button (disabled): " + button.Text);
+                        Line(depth, "button (disabled): " + buttonText);
                     return;
                 case InputView _:
                 case Picker _:
@@ -156,8 +167,9 @@ namespace AndroidHost
             }
             if (enabled && IsTappable(element) && !Children(element).Any(HasInteractive))
             {
-                var texts = Texts(element);
-                Numbered(depth, texts.Count > 0 ? string.Join(" | ", texts) : "(" + (ImageName(element) ?? "image") + ")", Tap((View)element));
+                var image = ImageName(element);
+                var texts = string.Join(" | ", Texts(element));
+                Numbered(depth, (image != null || texts.Length == 0 ? "(" + (image ?? "image") + ") " : "") + texts, Tap((View)element));
                 return;
             }
             foreach (var child in Children(element))
@@ -479,6 +491,17 @@ namespace AndroidHost
             if (source is UriImageSource uri)
                 return uri.Uri.ToString();
             return Children(element).Where(c => ((VisualElement)c).IsVisible).Select(ImageName).FirstOrDefault(n => n != null);
+        }
+
+        /// <summary>
+        /// A button without text shows its image, or the icon drawn over it in its grid cell.
+        /// </summary>
+        static string CellImageName(Button button)
+        {
+            if (button.ImageSource is FileImageSource file)
+                return file.File;
+            var cell = button.Parent is Grid grid ? grid.Children.Where(c => c != button && Grid.GetRow(c) == Grid.GetRow(button) && Grid.GetColumn(c) == Grid.GetColumn(button)) : Enumerable.Empty<View>();
+            return cell.Select(ImageName).FirstOrDefault(n => n != null) ?? "image";
         }
 
         /// <summary>
