@@ -16,11 +16,16 @@ namespace VirtualWaiter.Tests
     public sealed class Phone : IDisposable
     {
         readonly WebApplication server;
-        readonly Process host;
+        Process host;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         readonly string home = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
 
         public Server.Store Store { get; }
+
+        /// <summary>
+        /// The phone's HOME: the app keeps its files in Documents under it.
+        /// </summary>
+        public string Home => home;
 
         /// <summary>
         /// The last screen, with the events printed while its command ran.
@@ -33,6 +38,13 @@ namespace VirtualWaiter.Tests
             server.StartAsync().Wait();
             Store = server.Services.GetRequiredService<Server.Store>();
             Directory.CreateDirectory(home);
+            Start();
+            if (login != null)
+                LogIn(login, password);
+        }
+
+        void Start()
+        {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
             {
                 RedirectStandardInput = true,
@@ -47,8 +59,27 @@ namespace VirtualWaiter.Tests
             host.OutputDataReceived += (s, e) => lines.Add(e.Data);
             host.BeginOutputReadLine();
             Screen = Read();
-            if (login != null)
-                LogIn(login, password);
+        }
+
+        /// <summary>
+        /// Quits the app and starts it again with the same files and server; returns the first screen.
+        /// </summary>
+        public string Restart()
+        {
+            Quit();
+            while (lines.TryTake(out _))
+            {
+            }
+            Start();
+            return Screen;
+        }
+
+        void Quit()
+        {
+            host.StandardInput.WriteLine("quit");
+            if (!host.WaitForExit(10000))
+                host.Kill(true);
+            host.WaitForExit();
         }
 
         /// <summary>
@@ -111,9 +142,7 @@ namespace VirtualWaiter.Tests
         {
             try
             {
-                host.StandardInput.WriteLine("quit");
-                if (!host.WaitForExit(10000))
-                    host.Kill(true);
+                Quit();
             }
             finally
             {
