@@ -139,7 +139,7 @@ namespace Server
         public Payment Pay(Restaurant restaurant, User user, PaymentRequest request, string callback)
         {
             var bill = OwnBill(restaurant, user, request.Bill?.Id ?? 0);
-            if (!bill.Confirmed || bill.PaidType is not ("card_p24" or "card_tpay"))
+            if (!bill.Confirmed || bill.PaidType is not ("card" or "card_p24" or "card_tpay"))
                 throw new ApiError(400, "Tego zamówienia nie płaci się online");
             if (bill.Paid)
                 throw new ApiError(400, "Zamówienie jest już opłacone");

@@ -105,16 +105,11 @@ namespace VirtualWaiter.Tests
             phone.Do("ok");
             phone.Do("back");
             phone.Tap("Bistro Kazimierz");
-            Order(phone, "Żurek", "Przelewy24");
+            Order(phone, "Żurek", "Płatność online");
             Confirm(phone);
             phone.Do("ok");
             OpenOrders(phone);
             Assert.Matches(@"\[1\] - Zamówienie - .* \| Nowe \| Nieopłacone! \| Żurek\n\[2\] - Zamówienie - .* \| Nowe \| Bruschetta\n", phone.Screen);
-            phone.Store.MarkPaid(phone.Store.Payments[0].Token);
-            phone.Do("menu");
-            phone.Tap("Menu");
-            OpenOrders(phone);
-            Assert.Matches(@"\[1\] - Zamówienie - .* \| Nowe \| Żurek\n", phone.Screen);
         }
 
         [Fact]
@@ -147,12 +142,12 @@ namespace VirtualWaiter.Tests
         public void PayingLaterAsksForAnEmailAndOpensThePayment()
         {
             using var phone = new Phone("jan", "haslo123");
-            phone.Tap("Trattoria Floriańska");
-            Order(phone, "Bruschetta", "Przelewy24");
+            phone.Tap("Bistro Kazimierz");
+            Order(phone, "Żurek", "Płatność online");
             Confirm(phone);
             phone.Do("ok");
             OpenOrders(phone);
-            phone.Tap("Bruschetta");
+            phone.Tap("Żurek");
             Assert.Contains("Nowe\nNieopłacone!", phone.Screen);
             phone.Tap("Zapłać");
             Assert.Contains("Dane do płatności", phone.Screen);
@@ -161,10 +156,17 @@ namespace VirtualWaiter.Tests
             Assert.Contains("Nieprawidłowy adres e-mail!", phone.Screen);
             phone.Fill("E-mail", "jan.kowalski@example.com");
             phone.Tap("OK");
-            var payment = phone.Store.Payments[1];
-            Assert.Contains($"web: http://florianska.dine-app.example/payments/callback?token={payment.Token}", phone.Screen);
+            var payment = phone.Store.Payments.Single();
+            Assert.Contains($"web: http://kazimierz.dine-app.example/payments/callback?token={payment.Token}", phone.Screen);
             Assert.Contains("alert: Błąd!: Inicjowanie płatności nie powiodło się", phone.Screen);
             Assert.Equal((phone.Store.Bills[0].Id, "jan.kowalski@example.com"), (payment.BillId, payment.Email));
+            // Paid only when the test says so, as the provider would; then the badge is gone.
+            phone.Do("ok");
+            phone.Store.MarkPaid(payment.Token);
+            phone.Do("menu");
+            phone.Tap("Menu");
+            OpenOrders(phone);
+            Assert.DoesNotContain("Nieopłacone!", phone.Screen);
         }
     }
 }
