@@ -169,7 +169,7 @@ namespace AndroidHost
             {
                 var image = ImageName(element);
                 var texts = string.Join(" | ", Texts(element));
-                Numbered(depth, (image != null || texts.Length == 0 ? "(" + (image ?? "image") + ") " : "") + texts, Tap((View)element));
+                Numbered(depth, ((image != null || texts.Length == 0 ? "(" + (image ?? "image") + ") " : "") + texts).TrimEnd(), Tap((View)element));
                 return;
             }
             foreach (var child in Children(element))
