@@ -12,11 +12,6 @@ namespace Firebase.Messaging
 
         readonly HashSet<string> topics = new HashSet<string>();
 
-        public IReadOnlyCollection<string> Topics
-        {
-            get { lock (topics) return new List<string>(topics); }
-        }
-
         public Task SubscribeToTopic(string topic)
         {
             lock (topics)

@@ -16,7 +16,6 @@ namespace AndroidHost
     {
         public sealed class Usable
         {
-            public Element Element;
             public Action Tap;
             public Action<string> Type;
             public Action<string> Pick;
@@ -58,7 +57,7 @@ namespace AndroidHost
             else
                 Line(0, "== " + page.Title + " ==");
             foreach (var toolbarItem in page.ToolbarItems)
-                Numbered(0, "toolbar: " + toolbarItem.Text, new Usable { Element = toolbarItem, Tap = ((IMenuItemController)toolbarItem).Activate });
+                Numbered(0, "toolbar: " + toolbarItem.Text, new Usable { Tap = ((IMenuItemController)toolbarItem).Activate });
             if (page is ZXing.Net.Mobile.Forms.ZXingScannerPage)
                 Line(0, "(camera: point it at a QR code)");
             if (page is ContentPage content && content.Content != null)
@@ -76,12 +75,12 @@ namespace AndroidHost
             if (sections?.Count > 1)
                 foreach (var section in sections)
                     Numbered(0, "tab: " + section.Title + (section == item.CurrentItem ? " (current)" : ""),
-                        new Usable { Element = section, Tap = () => item.CurrentItem = section });
+                        new Usable { Tap = () => item.CurrentItem = section });
             var contents = item?.CurrentItem?.Items.Where(c => c.IsVisible).ToList();
             if (contents?.Count > 1)
                 foreach (var content in contents)
                     Numbered(0, "top tab: " + content.Title + (content == item.CurrentItem.CurrentItem ? " (current)" : ""),
-                        new Usable { Element = content, Tap = () => item.CurrentItem.CurrentItem = content });
+                        new Usable { Tap = () => item.CurrentItem.CurrentItem = content });
         }
 
         public void Flyout(Shell shell)
@@ -96,7 +95,7 @@ namespace AndroidHost
                 var label = element is BaseShellItem shellItem ? shellItem.Title : ((MenuItem)element).Text;
                 if (template != null)
                     label = string.Join(" | ", Texts(Templated(shell, element, template)));
-                Numbered(0, label, new Usable { Element = element, Tap = () => controller.OnFlyoutItemSelected(element) });
+                Numbered(0, label, new Usable { Tap = () => controller.OnFlyoutItemSelected(element) });
             }
         }
 
@@ -123,14 +122,13 @@ namespace AndroidHost
                         if (enabled)
                             Numbered(depth, "link: " + span.Text, new Usable
                             {
-                                Element = span,
                                 Tap = () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(r => r.SendTapped(label))
                             });
                     return;
                 case Button button:
                     var buttonText = string.IsNullOrEmpty(button.Text) ? "(" + CellImageName(button) + ")" : button.Text;
                     if (enabled)
-                        Numbered(depth, "button: " + buttonText, new Usable { Element = button, Tap = ((IButtonController)button).SendClicked });
+                        Numbered(depth, "button: " + buttonText, new Usable { Tap = ((IButtonController)button).SendClicked });
                     else
                         Line(depth, "button (disabled): " + buttonText);
                     return;
@@ -178,7 +176,7 @@ namespace AndroidHost
 
         void Input(Element element, int depth, bool enabled)
         {
-            var item = new Usable { Element = element };
+            var item = new Usable();
             string line;
             switch (element)
             {
@@ -293,7 +291,7 @@ namespace AndroidHost
                 return;
             var texts = view != null ? Texts(view) : new List<string> { (cell as TextCell)?.Text, (cell as TextCell)?.Detail }.Where(t => !string.IsNullOrEmpty(t)).ToList();
             if (enabled && tap != null && cell.IsEnabled)
-                Numbered(depth, "- " + string.Join(" | ", texts), new Usable { Element = cell, Tap = tap });
+                Numbered(depth, "- " + string.Join(" | ", texts), new Usable { Tap = tap });
             else
                 Line(depth, "- " + string.Join(" | ", texts));
             if (view != null)
@@ -340,7 +338,6 @@ namespace AndroidHost
             {
                 Numbered(depth, line + (Equals(selectable.SelectedItem, item) ? " (selected)" : ""), new Usable
                 {
-                    Element = view,
                     Tap = () =>
                     {
                         if (selectable.SelectionMode == SelectionMode.Single)
@@ -437,7 +434,6 @@ namespace AndroidHost
 
         static Usable Tap(View view) => new Usable
         {
-            Element = view,
             Tap = () =>
             {
                 foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
