@@ -35,7 +35,8 @@ namespace VirtualWaiter.Tests
             using var phone = Benefits();
             const string link = "http://panel.dine-app.example/register/1";
             phone.Tap("top tab: Polecenia");
-            Assert.Contains("QR_CODE: " + link, phone.Screen);
+            // The QR holds what the registration scanner reads; the link and the copy keep the URL.
+            Assert.Contains("QR_CODE: {\"id\":1,\"systemName\":\"ewaiter\"}\n", phone.Screen);
             Assert.Contains("text: " + link, phone.Screen);
             phone.Tap("(clipboard_text_outline.svg)");
             Assert.Contains("clipboard: " + link, phone.Screen);

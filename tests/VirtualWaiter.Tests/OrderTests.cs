@@ -149,6 +149,7 @@ namespace VirtualWaiter.Tests
             OpenOrders(phone);
             phone.Tap("Żurek");
             Assert.Contains("Nowe\nNieopłacone!", phone.Screen);
+            Assert.Contains("(o) Płatność online (disabled)", phone.Screen);
             phone.Tap("Zapłać");
             Assert.Contains("Dane do płatności", phone.Screen);
             phone.Fill("E-mail", "jan@example");

@@ -142,7 +142,7 @@ namespace VirtualWaiter.ViewModels
                                 StatusText = GetStatusText(status),
                                 StatusColor = GetStatusColor(status),
                                 IsAccepted = status >= OrderStatus.STATUS_ACCEPTED,
-                                PaidType = bill.PaidType == "cash" ? GetResource("cash") : bill.PaidType == "card_tpay" ? GetResource("card") : bill.PaidType == "card_p24" ? GetResource("card") : "Rachunek hotelowy",
+                                PaidType = bill.PaidType == "cash" ? GetResource("cash") : bill.PaidType == "card" || bill.PaidType == "card_tpay" ? GetResource("card") : bill.PaidType == "card_p24" ? GetResource("card") : "Rachunek hotelowy",
                                 PayVisible = bill.Paid == false && bill.PaidType == "card",
                                 ListOfDishes = bill.Orders,
                                 DeliveryType = bill.DeliveryType,

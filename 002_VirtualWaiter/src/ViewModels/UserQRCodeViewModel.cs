@@ -19,7 +19,7 @@ namespace VirtualWaiter.ViewModels
         public UserQRCodeViewModel()
         {
             CopyCommand = new Command((p) => ExecuteCopyCommand(p));
-            // The model fields are set but are not used by the link shown below.
+            // The model is the QR code's JSON, which the registration scanner reads.
             this.model.SystemName = "ewaiter";
             // Runs in the constructor and needs a stored user; without one the view model cannot
             // be created.
@@ -27,7 +27,7 @@ namespace VirtualWaiter.ViewModels
             // The link is the base URL followed by the user id, for example ".../register/42" for
             // user 42.
             this.RegistrationUrl = $"{this.baseUrl}{DatabaseHelper.GetCurrentUser().UserId}";
-            this.TextForQRCode = this.RegistrationUrl;
+            this.TextForQRCode = this.model.ToJson();
 
         }
 

@@ -30,6 +30,7 @@ namespace VirtualWaiter.Models.QuickType
         public static string ToJson(this PutUserRequest self) => JsonConvert.SerializeObject(self, Converter.Settings);
         public static string ToJson(this PostCreateReservationRequest self) => JsonConvert.SerializeObject(self, Converter.Settings);
         public static string ToJson(this PostVoucherRequest self) => JsonConvert.SerializeObject(self, Converter.Settings);
+        public static string ToJson(this UserQrCodeModel self) => JsonConvert.SerializeObject(self, Converter.Settings);
     }
 
     /// <summary>
