@@ -275,7 +275,7 @@ namespace VirtualWaiter
             rd.Add("peopleCount", "Dla ilu osób");
             rd.Add("reservationSent", "Rezerwacja w trakcie realizacji");
             rd.Add("copied", "Skopiowano!");
-            rd.Add("shareQrCode", "Udostępnij kod QR do zeskanowania podczas rejestracji lub wyślij link poniżej");
+            rd.Add("shareQrCode", "Udostępnij kod QR do zeskanowania podczas rejestracji");
             rd.Add("recommendApplication", "Poleć aplikację swoim znajomym, aby zgarnąć punkty, które wykorzystasz na zakupy w restauracjach!");
             rd.Add("orSendLink", "lub wyślij poniższy link znajomemu:");
             rd.Add("firstName", "Imię");
