@@ -21,8 +21,8 @@ namespace Server
                 throw new ApiError(400, "Restauracja jest dziś nieczynna");
             if (request.Orders == null || request.Orders.Count == 0)
                 throw new ApiError(400, "Zamówienie jest puste");
-            // The app tells the delivery by the fields it fills; a room delivery paid by card
-            // arrives with none of them.
+            // The app tells the delivery by the fields it fills; a room delivery fills none of
+            // these.
             var delivery = request.Address != null ? "delivery_address" : request.PersonalPickup ? "delivery_personal_pickup"
                 : !string.IsNullOrEmpty(request.TableNumber) ? "delivery_table" : "delivery_room";
             var deliveries = restaurant.Setting("rodzaje_dostawy");

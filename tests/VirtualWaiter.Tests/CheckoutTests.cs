@@ -51,6 +51,25 @@ namespace VirtualWaiter.Tests
         }
 
         [Fact]
+        public void RoomDeliveryPaidByCardSendsTheScannedRoomNumber()
+        {
+            using var phone = new Phone();
+            phone.Tap("Bistro Kazimierz");
+            phone.Tap("Żurek");
+            phone.Tap("Dodaj do zamówienia");
+            phone.Tap("(cart.svg)");
+            phone.Tap("Dostawa i płatności");
+            phone.Tap("Do pokoju");
+            phone.Tap("Zeskanuj");
+            phone.Do("scan {\"type\":\"room\",\"number\":\"12\"}");
+            phone.Tap("Przelewy24");
+            phone.Fill("E-mail", "gosc@example.com");
+            Assert.Contains("== Podsumowanie ==", phone.Tap("Realizuj zamówienie"));
+            var bill = Assert.Single(phone.Store.Bills).Request;
+            Assert.Equal(("12", "card_p24"), (bill.RoomDelivery, bill.PaidType));
+        }
+
+        [Fact]
         public void CheckoutRefusesMissingChoicesBadCodesAndAddressDeliveryForGuests()
         {
             using var phone = new Phone();

@@ -909,9 +909,9 @@ namespace VirtualWaiter.ViewModels
 
             if (SelectedPaymentMethod?.Type == "card" || SelectedPaymentMethod?.Type == "card_tpay" || SelectedPaymentMethod?.Type == "card_p24")
             {
-                // Choosing a card payment clears RoomNumber here, even if it passed the room check
-                // above, so the order is sent without a room.
-                RoomNumber = null;
+                // Choosing a card payment clears RoomNumber unless the order goes to that room.
+                if (SelectedDeliveryMethod?.Type != "delivery_room")
+                    RoomNumber = null;
                 if (RegexHelper.ValidEmailAddress(Email) == false)
                 {
                     EmailValidError = ShellNavigationViewModel.GetResource("invalidEmail");
