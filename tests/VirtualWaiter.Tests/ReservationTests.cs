@@ -39,6 +39,10 @@ namespace VirtualWaiter.Tests
             phone.Tap("Zarezerwuj");
             Assert.Contains("alert: Uwaga!: Proszę wybrać stolik do rezerwacji", phone.Screen);
             phone.Do("ok");
+            // A table without a time is refused too.
+            phone.Pick("[Stolik 1", "Stolik 1");
+            Assert.Contains("alert: Błąd!: Ups.. Coś poszło nie tak", phone.Tap("Zarezerwuj"));
+            phone.Do("ok");
             var tomorrow = DateTime.Today.AddDays(1);
             phone.Pick("date:", tomorrow.ToString("yyyy-MM-dd"));
             var slot = Choices(phone, "Godzina")[0];

@@ -246,8 +246,7 @@ namespace VirtualWaiter.ViewModels
             try
             {
                 // Only the table is checked; a null SelectedDeliveryTime or a time without a value
-                // throws while the request is built, and that exception is rethrown out of the
-                // async void.
+                // throws while the request is built, which ends in the generic alert.
                 if (SelectedTable != null)
                 {
                     // Start is sent as a local date and time string, e.g. 2024-05-10 18:30:00.
@@ -280,7 +279,7 @@ namespace VirtualWaiter.ViewModels
             }
             catch (System.Exception)
             {
-                throw;
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
             finally
             {
