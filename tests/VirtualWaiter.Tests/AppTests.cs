@@ -62,6 +62,16 @@ namespace VirtualWaiter.Tests
         }
 
         [Fact]
+        public void LanguageChangeWithoutTheServerShowsAnError()
+        {
+            using var phone = new Phone();
+            phone.Do("menu");
+            phone.Tap("Zmiana języka");
+            phone.StopServer();
+            Assert.Contains("alert: Błąd!: Ups.. Coś poszło nie tak", phone.Tap("EN"));
+        }
+
+        [Fact]
         public void AboutPageShowsTheVersionAndOpensTheLegalPagesFromTheMainSettings()
         {
             using var phone = new Phone();

@@ -74,6 +74,11 @@ namespace VirtualWaiter.Tests
             return Screen;
         }
 
+        /// <summary>
+        /// Stops the server, as when the phone loses its connection.
+        /// </summary>
+        public void StopServer() => server.StopAsync().Wait();
+
         void Quit()
         {
             host.StandardInput.WriteLine("quit");

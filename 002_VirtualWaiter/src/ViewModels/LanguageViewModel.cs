@@ -80,7 +80,7 @@ namespace VirtualWaiter.ViewModels
             }
             catch (Exception e)
             {
-                throw;
+                await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
             finally
             {
