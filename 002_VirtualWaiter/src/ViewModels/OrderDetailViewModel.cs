@@ -356,11 +356,10 @@ namespace VirtualWaiter.ViewModels
 
 
 
-                // The total is set only when price, discount and delivery cost all parse.
-                // Otherwise summaryValue keeps its previous value, which is 0 on first use.
-                // Delivery cost is shown but not added here, so the server price must already
-                // include it.
-                if (isPrice && isDiscount && isDeliveryCost)
+                // The total is set only when price and discount parse. Otherwise summaryValue
+                // keeps its previous value, which is 0 on first use. Delivery cost is shown but
+                // not added here, so the server price must already include it.
+                if (isPrice && isDiscount)
                 {
                     decimal result = price - discount;
                     if (isDeliveryCost)

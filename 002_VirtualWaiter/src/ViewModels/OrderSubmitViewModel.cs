@@ -315,10 +315,9 @@ namespace VirtualWaiter.ViewModels
                     PackageCost = pkgCost.ToString();
                     IsPackageCostVisible = pkgCost > 0.00m;
 
-                    // The total is set only when price, discount and delivery cost all parse.
-                    // Delivery cost is displayed but not added, so the price must already include
-                    // it.
-                    if (isPrice && isDiscount && isDeliveryCost)
+                    // The total is set only when price and discount parse. Delivery cost is
+                    // displayed but not added, so the price must already include it.
+                    if (isPrice && isDiscount)
                     {
                         decimal result = price - discount;
                         if (isDeliveryCost)
