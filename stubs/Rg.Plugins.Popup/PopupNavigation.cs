@@ -14,6 +14,7 @@ namespace Rg.Plugins.Popup.Services
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
+        Task RemovePageAsync(PopupPage page, bool animate = true);
     }
 
     public class PopupNavigationEventArgs : EventArgs
@@ -60,6 +61,15 @@ namespace Rg.Plugins.Popup.Services
         {
             while (stack.Count > 0)
                 Remove(stack[stack.Count - 1]);
+            return Task.CompletedTask;
+        }
+
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            if (!stack.Contains(page))
+                return Task.FromException(new InvalidOperationException("The popup is not shown."));
+
+            Remove(page);
             return Task.CompletedTask;
         }
 

@@ -1,6 +1,7 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -23,8 +24,8 @@ namespace VirtualWaiter.Popups
         }
 
         /// <summary>
-        /// After waiting Duration, pops the top popup only if the stack is not empty, which avoids
-        /// an exception when something else already closed it.
+        /// After waiting Duration, removes this popup only if it is still shown, which avoids an
+        /// exception when something else already closed it.
         /// </summary>
         protected override async void OnAppearing()
         {
@@ -32,11 +33,10 @@ namespace VirtualWaiter.Popups
 
             await Task.Delay(Duration);
 
-            if (PopupNavigation.Instance.PopupStack.Count > 0)
+            if (PopupNavigation.Instance.PopupStack.Contains(this))
             {
-                // Pops whatever popup is on top, which may not be this one if another opened
-                // during the delay.
-                await PopupNavigation.Instance.PopAsync(true);
+                // Removes this popup even if another opened above it during the delay.
+                await PopupNavigation.Instance.RemovePageAsync(this, true);
             }
         }
         /// <summary>
