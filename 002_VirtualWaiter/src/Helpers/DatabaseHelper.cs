@@ -35,6 +35,7 @@ namespace VirtualWaiter.Helpers
                 // restart; users and addresses persist.
                 sqliteConnection.DropTable<ShoppingCardDish>();
                 sqliteConnection.CreateTable<User>();
+                sqliteConnection.CreateTable<Address>();
                 sqliteConnection.CreateTable<ShoppingCardDish>();
             }
             catch (Exception)
