@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace VirtualWaiter.Tests
@@ -34,6 +35,15 @@ namespace VirtualWaiter.Tests
             Assert.Contains("- Makarony", phone.Screen);
             // Napoje holds only the lemonade, which is not delivered.
             Assert.DoesNotContain("Napoje", phone.Screen);
+
+            // A restaurant that delivers none of its dishes opens with no categories.
+            phone.Store.Data.Restaurants.Single(r => r.Hostname == "kazimierz").Dishes.ForEach(d => d.Delivery = false);
+            phone.Do("menu");
+            phone.Tap("Wybór restauracji");
+            Assert.Contains("== Bistro Kazimierz ==", phone.Tap("Bistro Kazimierz"));
+            Assert.Contains("- O restauracji", phone.Screen);
+            Assert.DoesNotContain("crashed", phone.Screen);
+            Assert.DoesNotContain("Bruschetta", phone.Screen);
         }
 
         [Fact]

@@ -776,6 +776,7 @@ namespace VirtualWaiter.ViewModels
                 DishGroups.Clear();
                 FoodCategories.Clear();
                 DishesList.Clear();
+                ListOfDishesForCurrentCategory.Clear();
                 GetFoodCategoriesResponse response = await HttpConnection.GetFoodCategoriesAsync(Preferences.Get("OnlyWithDelivery", 0));
                 // On a missing response or missing data, an alert is shown and the method returns.
                 // The finally block still clears IsBusy.

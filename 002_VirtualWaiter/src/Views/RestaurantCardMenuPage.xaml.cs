@@ -81,9 +81,9 @@ namespace VirtualWaiter.Views
 
                 ListTest.ItemsSource = viewModel.ListOfDishesForCurrentCategory;
 
-                // Always goes back to the first category after a load. An empty FoodCategories
-                // list throws here.
-                viewModel.FoodCategorie = viewModel.FoodCategories[0];
+                // Always goes back to the first category after a load; none when the menu has no
+                // categories.
+                viewModel.FoodCategorie = viewModel.FoodCategories.FirstOrDefault();
                 Kategorie.SelectedItem = viewModel.FoodCategorie;
 
                 // The tab list is set only when CheckPromo returns true. The booking tab is added
