@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Linq;
 using System.Threading.Tasks;
 using VirtualWaiter.Controls;
 using VirtualWaiter.Helpers;
@@ -85,9 +86,9 @@ namespace VirtualWaiter.Views.TabbedVersion
                 else
                 {
                     await viewModel.LoadAsync();
-                    // Selects the first category after loading; this throws if FoodCategories
-                    // comes back empty.
-                    viewModel.FoodCategorie = viewModel.FoodCategories[0];
+                    // Selects the first category after loading, or none if FoodCategories comes
+                    // back empty.
+                    viewModel.FoodCategorie = viewModel.FoodCategories.FirstOrDefault();
                     Kategorie.SelectedItem = viewModel.FoodCategorie;
                 }
 
