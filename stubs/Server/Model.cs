@@ -152,7 +152,7 @@ namespace Server
     public class Ratings
     {
         public double RFood { get; set; }
-        public double RDelivery { get; set; }
+        public double? RDelivery { get; set; }
     }
 
     /// <summary>

@@ -19,6 +19,10 @@ namespace VirtualWaiter.Tests
             InOrder(phone.Screen, "Trattoria Floriańska | ★★★★☆ 4.3 | Floriańska 20, Kraków 31-019 | 211 m | GRATIS* | Min. 40.00 PLN",
                 "Bistro Kazimierz | ★★★★★ 4.7 | Józefa 14, Kraków 31-056 | 1.31 km | 6.00 PLN | Min. 30.00 PLN",
                 "Pierogarnia Grodzka | ★★★★☆ 4.1 | Grodzka 30, Kraków 31-044 | Zamknięte | 468 m");
+
+            // A restaurant with no delivery rating yet is listed too.
+            phone.Store.Data.Restaurants.Single(r => r.Hostname == "kazimierz").Ratings.RDelivery = null;
+            InOrder(phone.Restart(), "Trattoria Floriańska", "Bistro Kazimierz | Józefa 14", "Pierogarnia Grodzka");
         }
 
         [Fact]

@@ -228,11 +228,11 @@ namespace VirtualWaiter.ViewModels
 
                             double? avg = null;
 
-                            // The average is taken only when a food rating exists, e.g. food 4 and
+                            // The average is taken only when both ratings exist, e.g. food 4 and
                             // delivery 5 give 4.5.
                             if (item.Ratings != null)
                             {
-                                if (item.Ratings.RFood != null)
+                                if (item.Ratings.RFood != null && item.Ratings.RDelivery != null)
                                     avg = (item.Ratings.RFood.Value + item.Ratings.RDelivery.Value) / 2;
                             }
 

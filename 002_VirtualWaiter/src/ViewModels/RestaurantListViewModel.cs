@@ -273,11 +273,9 @@ namespace VirtualWaiter.ViewModels
                             }
 
                             double? averageRating = null;
-                            if (restaurant.Ratings != null && restaurant.Ratings.RFood != null)
+                            if (restaurant.Ratings != null && restaurant.Ratings.RFood != null && restaurant.Ratings.RDelivery != null)
                             {
-                                // The average uses RDelivery.Value, but only RFood is checked for
-                                // null above, so both ratings must be present for this line to run
-                                // without an exception.
+                                // The average is taken only when both ratings are present.
                                 averageRating = (restaurant.Ratings.RFood.Value + restaurant.Ratings.RDelivery.Value) / 2;
                             }
 
