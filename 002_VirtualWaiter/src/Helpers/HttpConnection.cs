@@ -204,9 +204,9 @@ namespace VirtualWaiter.Helpers
         {
             var filter = getRestaurantsRequest;
 
-            // Filter values are inserted as they are. Results come sorted by distance from the
-            // given coordinates, nearest first.
-            var requestUri = MainApiUrl + $"/api/restaurants?withAddress=1&visibility=1&city={filter.City}&lat={filter.Latitude}&lng={filter.Longitude}&postcode={filter.PostCode}&street={filter.Street}&search[delivery_address]={filter.OnlyWithDelivery}&withRatings=1&order[distance]=asc&noLimit=1";
+            // The address values are URL-encoded; the coordinates come as invariant-culture text.
+            // Results come sorted by distance from the given coordinates, nearest first.
+            var requestUri = MainApiUrl + $"/api/restaurants?withAddress=1&visibility=1&city={WebUtility.UrlEncode(filter.City)}&lat={filter.Latitude}&lng={filter.Longitude}&postcode={WebUtility.UrlEncode(filter.PostCode)}&street={WebUtility.UrlEncode(filter.Street)}&search[delivery_address]={filter.OnlyWithDelivery}&withRatings=1&order[distance]=asc&noLimit=1";
 
             var response = await GetAsync(requestUri);
             string result = await response.Content.ReadAsStringAsync();
