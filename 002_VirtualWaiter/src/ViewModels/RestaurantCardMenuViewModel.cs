@@ -377,6 +377,7 @@ namespace VirtualWaiter.ViewModels
         {
             if (IsBusy) return;
             IsBusy = true;
+            DishGroups.Clear();
             DishesList.Clear();
             try
             {
@@ -392,7 +393,6 @@ namespace VirtualWaiter.ViewModels
                 // into an error alert.
                 await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
 
-                DishGroups.Clear();
                 if (DishGroups != null && DishGroups.Count == 1)
                 {
                     HeaderHeight = 1;
