@@ -21,8 +21,7 @@ namespace VirtualWaiter.ViewModels
     public class RestaurantCardSearchViewModel : ShellNavigationViewModel
     {
         /// <summary>
-        /// Gets the same dishes as DishesList but is never cleared by LoadAsync, so repeated loads
-        /// keep appending to it.
+        /// Gets the same dishes as DishesList; the search filters DishesList from it.
         /// </summary>
         public ObservableCollection<DishModel> DishesAllList { get; set; } = new ObservableCollection<DishModel>();
 
@@ -229,6 +228,7 @@ namespace VirtualWaiter.ViewModels
             IsListEmpty = false;
 
             DishesList.Clear();
+            DishesAllList.Clear();
 
             try
             {
