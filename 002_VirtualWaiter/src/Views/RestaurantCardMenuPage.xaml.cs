@@ -363,7 +363,7 @@ namespace VirtualWaiter.Views
                 {
                 }
             }
-            else if (cardImage.state == State.NORMAL && cardStackLayout.state == State.NORMAL && cardButton.state == State.NORMAL)
+            else if (cardImage.state == State.SMALL && cardStackLayout.state == State.SMALL && cardButton.state == State.SMALL)
             {
                 await Task.WhenAll(
                     cardImage.TransformTo(),
