@@ -31,12 +31,12 @@ namespace VirtualWaiter.Views
         void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
             viewModel.Items.Clear();
-            foreach (var item in viewModel.AllItems.Where(x => x.Name.Contains((sender as SearchBar).Text)).ToList())
+            foreach (var item in viewModel.AllItems.Where(x => x.Name.Contains((sender as SearchBar).Text ?? "")).ToList())
             {
                 viewModel.Items.Add(item);
             }
-            // An empty query restores the full list. A null Text would throw here.
-            if ((sender as SearchBar).Text.Equals(""))
+            // An empty or null query restores the full list.
+            if (string.IsNullOrEmpty((sender as SearchBar).Text))
             {
                 viewModel.Items.Clear();
                 foreach (var item in viewModel.AllItems)
