@@ -429,7 +429,7 @@ namespace VirtualWaiter.Views
         {
             // Searching hides the categories and looks through dishes in all categories. The match
             // is ordinal and case-sensitive, and the results are rebuilt on each keystroke.
-            if (SzukajDania.Text.Length > 0)
+            if (!string.IsNullOrEmpty(SzukajDania.Text))
             {
                 Kategorie.IsVisible = false;
                 viewModel.ListOfSearchedDishes = new DishesGroup();
@@ -447,8 +447,8 @@ namespace VirtualWaiter.Views
             }
             else
             {
-                // An empty query brings back the category bar and the list for the current
-                // category.
+                // An empty or null query brings back the category bar and the list for the
+                // current category.
                 Kategorie.IsVisible = true;
                 ListTest.ItemsSource = viewModel.ListOfDishesForCurrentCategory;
             }
