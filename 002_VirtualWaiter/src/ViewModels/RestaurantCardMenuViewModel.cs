@@ -377,6 +377,7 @@ namespace VirtualWaiter.ViewModels
         {
             if (IsBusy) return;
             IsBusy = true;
+            DishGroups.Clear();
             DishesList.Clear();
             try
             {
@@ -392,7 +393,6 @@ namespace VirtualWaiter.ViewModels
                 // into an error alert.
                 await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
 
-                DishGroups.Clear();
                 if (DishGroups != null && DishGroups.Count == 1)
                 {
                     HeaderHeight = 1;
@@ -776,6 +776,7 @@ namespace VirtualWaiter.ViewModels
                 DishGroups.Clear();
                 FoodCategories.Clear();
                 DishesList.Clear();
+                ListOfDishesForCurrentCategory.Clear();
                 GetFoodCategoriesResponse response = await HttpConnection.GetFoodCategoriesAsync(Preferences.Get("OnlyWithDelivery", 0));
                 // On a missing response or missing data, an alert is shown and the method returns.
                 // The finally block still clears IsBusy.

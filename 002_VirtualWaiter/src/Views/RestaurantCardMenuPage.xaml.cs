@@ -81,9 +81,9 @@ namespace VirtualWaiter.Views
 
                 ListTest.ItemsSource = viewModel.ListOfDishesForCurrentCategory;
 
-                // Always goes back to the first category after a load. An empty FoodCategories
-                // list throws here.
-                viewModel.FoodCategorie = viewModel.FoodCategories[0];
+                // Always goes back to the first category after a load; none when the menu has no
+                // categories.
+                viewModel.FoodCategorie = viewModel.FoodCategories.FirstOrDefault();
                 Kategorie.SelectedItem = viewModel.FoodCategorie;
 
                 // The tab list is set only when CheckPromo returns true. The booking tab is added
@@ -363,7 +363,7 @@ namespace VirtualWaiter.Views
                 {
                 }
             }
-            else if (cardImage.state == State.NORMAL && cardStackLayout.state == State.NORMAL && cardButton.state == State.NORMAL)
+            else if (cardImage.state == State.SMALL && cardStackLayout.state == State.SMALL && cardButton.state == State.SMALL)
             {
                 await Task.WhenAll(
                     cardImage.TransformTo(),
@@ -429,7 +429,7 @@ namespace VirtualWaiter.Views
         {
             // Searching hides the categories and looks through dishes in all categories. The match
             // is ordinal and case-sensitive, and the results are rebuilt on each keystroke.
-            if (SzukajDania.Text.Length > 0)
+            if (!string.IsNullOrEmpty(SzukajDania.Text))
             {
                 Kategorie.IsVisible = false;
                 viewModel.ListOfSearchedDishes = new DishesGroup();
@@ -447,8 +447,8 @@ namespace VirtualWaiter.Views
             }
             else
             {
-                // An empty query brings back the category bar and the list for the current
-                // category.
+                // An empty or null query brings back the category bar and the list for the
+                // current category.
                 Kategorie.IsVisible = true;
                 ListTest.ItemsSource = viewModel.ListOfDishesForCurrentCategory;
             }
