@@ -36,7 +36,7 @@ namespace VirtualWaiter.Views
             viewModel.DishesList.Clear();
             // Contains here is case-sensitive. ToList takes the matches before DishesList is
             // refilled.
-            foreach (var item in viewModel.DishesAllList.Where(x => x.Name.Contains((sender as PelviTro.Controls.CustomSearchBar).Text)).ToList())
+            foreach (var item in viewModel.DishesAllList.Where(x => x.Name.Contains((sender as PelviTro.Controls.CustomSearchBar).Text ?? "")).ToList())
             {
                 viewModel.DishesList.Add(item);
             }
@@ -50,8 +50,8 @@ namespace VirtualWaiter.Views
                 Lista.IsVisible = true;
                 BrakWnikow.IsVisible = false;
             }
-            // Empty text puts back the whole menu in its original order.
-            if ((sender as PelviTro.Controls.CustomSearchBar).Text.Equals(""))
+            // Empty or null text puts back the whole menu in its original order.
+            if (string.IsNullOrEmpty((sender as PelviTro.Controls.CustomSearchBar).Text))
             {
                 viewModel.DishesList.Clear();
                 foreach (var item in viewModel.DishesAllList)

@@ -31,7 +31,7 @@ namespace VirtualWaiter.Views.TabbedVersion
             // Items is rebuilt from AllItems on every keystroke; AllItems stays the full list so
             // clearing the text restores everything.
             viewModel.Items.Clear();
-            if (!(sender as SearchBar).Text.Equals(""))
+            if (!string.IsNullOrEmpty((sender as SearchBar).Text))
             {
                 // Contains is ordinal and case-sensitive, so the typed case must match the name.
                 foreach (var item in viewModel.AllItems.Where(x => x.Name.Contains((sender as SearchBar).Text)).ToList())
