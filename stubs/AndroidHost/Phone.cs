@@ -109,13 +109,20 @@ namespace AndroidHost
                         break;
                     case "scan":
                         var code = command.Trim().Substring(5);
-                        looper.Post(() =>
+                        var scanner = looper.Send(() => Shell.Current.CurrentPage as ZXing.Net.Mobile.Forms.ZXingScannerPage);
+                        if (scanner == null)
+                            Console.WriteLine("no camera is open");
+                        // As a camera does, the code is read on several frames in a row, off the UI thread.
+                        try
                         {
-                            if (Shell.Current.CurrentPage is ZXing.Net.Mobile.Forms.ZXingScannerPage scanner)
+                            for (var frame = 0; scanner != null && frame < 3; frame++)
                                 scanner.RaiseScanResult(new ZXing.Result(code, null, null, ZXing.BarcodeFormat.QR_CODE));
-                            else
-                                Console.WriteLine("no camera is open");
-                        });
+                        }
+                        catch (Exception e)
+                        {
+                            // As on the UI thread, the crash is shown.
+                            Console.WriteLine("app crashed: " + e.GetType().Name + ": " + e.Message);
+                        }
                         break;
                     case "ok":
                     case "cancel":

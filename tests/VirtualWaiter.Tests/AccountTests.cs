@@ -80,6 +80,9 @@ namespace VirtualWaiter.Tests
             phone.Tap("button: Rejestracja");
             FillRegistration(phone, "ola@example.com", "ola", "tajne12", "tajne12");
             phone.Tap("button: Zeskanuj");
+            // Text that is not a referral code leaves the camera open.
+            Assert.DoesNotContain("app crashed", phone.Do("scan hello"));
+            Assert.Contains("(camera: point it at a QR code)", phone.Screen);
             Assert.Contains("Zeskanowano kod QR!", phone.Do("scan {\"id\":1,\"systemName\":\"ewaiter\"}"));
             phone.Tap("button: Zarejestruj");
 

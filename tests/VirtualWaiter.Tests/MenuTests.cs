@@ -77,6 +77,7 @@ namespace VirtualWaiter.Tests
             phone.Tap("Wezwij kelnera");
             phone.Tap("button: Zeskanuj");
             Assert.Contains("popup: Wezwano kelnera!", phone.Do("scan {\"type\":\"table\",\"number\":\"2\"}"));
+            Assert.Contains("== Wezwij kelnera ==", phone.Screen);
             var call = Assert.Single(phone.Store.Notifications);
             Assert.Equal(("florianska", "table", "2", "waiter"), (call.Hostname, call.Target, call.Number, call.Type));
         }

@@ -691,26 +691,32 @@ namespace VirtualWaiter.ViewModels
 
                     // A valid table code clears RoomNumber and a valid room code clears
                     // TableNumber, so at most one of them is set. The scanner page is closed after
-                    // every scan, valid or not.
+                    // every scan, valid or not. ZXing raises this off the UI thread, once per frame
+                    // that shows a code, so the first result stops the analysis and the rest runs
+                    // on the UI thread.
                     scanner.OnScanResult += (scan) =>
                     {
-                        var qrCode = QrCode.Read(scan.Text);
+                        scanner.IsAnalyzing = false;
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                        {
+                            var qrCode = QrCode.Read(scan.Text);
 
-                        if (qrCode.Type == "table")
-                        {
-                            TableNumber = qrCode.Number;
-                            RoomNumber = null;
-                        }
-                        else if (qrCode.Type == "room")
-                        {
-                            RoomNumber = qrCode.Number;
-                            TableNumber = null;
-                        }
-                        else
-                        {
-                            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("invalidQrCode"), ShellNavigationViewModel.GetResource("ok")));
-                        }
-                        Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await Xamarin.Forms.Shell.Current.Navigation.PopAsync());
+                            if (qrCode.Type == "table")
+                            {
+                                TableNumber = qrCode.Number;
+                                RoomNumber = null;
+                            }
+                            else if (qrCode.Type == "room")
+                            {
+                                RoomNumber = qrCode.Number;
+                                TableNumber = null;
+                            }
+                            else
+                            {
+                                Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("invalidQrCode"), ShellNavigationViewModel.GetResource("ok")));
+                            }
+                            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await Xamarin.Forms.Shell.Current.Navigation.PopAsync());
+                        });
                     };
                 }
             }

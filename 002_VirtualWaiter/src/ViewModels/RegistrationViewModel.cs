@@ -19,6 +19,7 @@ namespace VirtualWaiter.ViewModels
         /// Id is stored here rather than in the model and is never set by the shown code.
         /// </summary>
         private int id;
+        private ZXingScannerPage scanPage;
         public int Id
         {
             get
@@ -277,6 +278,7 @@ namespace VirtualWaiter.ViewModels
                     // The result handler is attached after PushAsync completes, so the scanner is
                     // already on screen when it starts reporting results.
                     scanner.OnScanResult += ScanPage_OnScanResult;
+                    scanPage = scanner;
                     scanner = null;
                 }
 
@@ -294,18 +296,26 @@ namespace VirtualWaiter.ViewModels
         }
 
         /// <summary>
-        /// Runs on the scanner's callback thread; the bound properties set before
-        /// BeginInvokeOnMainThread are raised off the UI thread.
+        /// Runs on the scanner's callback thread, once per frame that shows a code; the bound
+        /// properties are set on the UI thread.
         /// </summary>
         private void ScanPage_OnScanResult(ZXing.Result scan)
         {
-            // The scanned text must be JSON for UserQrCodeModel; a non-JSON code surfaces from
-            // FromJson inside this handler, outside the command's try/catch.
-            var qrCode = UserQrCodeModel.FromJson(scan.Text);
+            // The scanned text must be JSON for UserQrCodeModel.
+            UserQrCodeModel qrCode;
+            try
+            {
+                qrCode = UserQrCodeModel.FromJson(scan.Text);
+            }
+            catch (Exception)
+            {
+                // Not JSON: like a code without an Id, it leaves the scanner open.
+                return;
+            }
             if (qrCode.Id.HasValue)
             {
-                RefferedUserId = qrCode.Id.Value;
-                IsNotScanned = false;
+                // The first valid code stops the analysis, so later frames add no more pops.
+                scanPage.IsAnalyzing = false;
             }
             else
             {
@@ -315,6 +325,8 @@ namespace VirtualWaiter.ViewModels
 
             Device.BeginInvokeOnMainThread(async () =>
             {
+                RefferedUserId = qrCode.Id.Value;
+                IsNotScanned = false;
                 // Pops the scanner first, then switches the prompt to the scanned text and
                 // SuccessColor on the form underneath.
                 await Shell.Current.Navigation.PopAsync();

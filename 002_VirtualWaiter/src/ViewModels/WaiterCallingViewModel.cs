@@ -68,10 +68,12 @@ namespace VirtualWaiter.ViewModels
                     // The result handler is attached after the page is pushed, so it is registered
                     // while the page is already open.
                     await Application.Current.MainPage.Navigation.PushAsync(scanner);
-                    // ZXing raises this off the UI thread, so navigation and alerts go through
+                    // ZXing raises this off the UI thread, once per frame that shows a code, so the
+                    // first result stops the analysis and navigation and alerts go through
                     // BeginInvokeOnMainThread.
                     scanner.OnScanResult += (scan) =>
                     {
+                        scanner.IsAnalyzing = false;
                         var result = QrCode.Read(scan.Text);
                         // Codes missing either part leave the previous TableNumber and Target, so
                         // the last valid scan is used again.
