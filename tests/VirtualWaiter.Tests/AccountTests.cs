@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using SQLite;
 using Xunit;
 
 namespace VirtualWaiter.Tests
@@ -21,6 +23,9 @@ namespace VirtualWaiter.Tests
         {
             using var phone = new Phone("jan", "haslo123");
             Assert.Contains("push: subscribed to topic 1", phone.Screen);
+            // The session is kept by its token, not by the password.
+            using (var db = new SQLiteConnection(Path.Combine(phone.Home, "Documents", "EWaiter.db")))
+                Assert.Null(db.ExecuteScalar<string>("select Password from User"));
             Assert.Contains("\njan\n", phone.Do("menu"));
             Assert.DoesNotContain("button: Logowanie", phone.Screen);
 

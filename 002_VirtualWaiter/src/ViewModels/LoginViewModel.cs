@@ -303,7 +303,7 @@ namespace VirtualWaiter.ViewModels
                         {
                             UserId = httpResponse.User.Id.Value,
                             Login = httpResponse.User.Login,
-                            Password = Password,
+                            Password = null,
                             IsGuest = false,
                             AccessToken = httpResponse.AccessToken
                         });
