@@ -84,10 +84,10 @@ namespace VirtualWaiter
 
                 if (user != null)
                 {
-                    // This uses the user read before any guest login. On a first start, when no
-                    // user is stored yet, no subscription is made here even if GuestLogin
-                    // succeeds.
-                    DependencyService.Get<ISubscribe>().SubscribeToNotifications(user.UserId.ToString());
+                    // This uses the user stored now, the new guest after a guest login. On a first
+                    // start, when no user is stored yet, no subscription is made here even if
+                    // GuestLogin succeeds.
+                    DependencyService.Get<ISubscribe>().SubscribeToNotifications(DatabaseHelper.GetCurrentUser().UserId.ToString());
                 }
             }
             catch (Exception e)

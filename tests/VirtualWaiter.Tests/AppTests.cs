@@ -20,6 +20,12 @@ namespace VirtualWaiter.Tests
             phone.Restart();
             Assert.Single(phone.Store.Data.Users, u => u.IsGuest);
             Assert.Matches($"(?m)^push: subscribed to topic {guest.Id}$", phone.Screen);
+
+            // A guest the server no longer knows is replaced by a new one, whose topic is subscribed.
+            phone.Store.Data.Users.Remove(guest);
+            phone.Restart();
+            var next = Assert.Single(phone.Store.Data.Users, u => u.IsGuest);
+            Assert.Matches($"(?m)^push: subscribed to topic {next.Id}$", phone.Screen);
         }
 
         [Fact]
