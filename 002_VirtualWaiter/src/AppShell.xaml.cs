@@ -47,15 +47,14 @@ namespace VirtualWaiter
         {
             string currentRoute = Shell.Current.CurrentItem.Route;
             int navStackCount = Shell.Current.CurrentItem.Navigation.NavigationStack.Count;
-            // A "logout" item first jumps to the restaurant list, and the stack check below still
-            // runs in the same press.
+            // A "logout" item jumps to the restaurant list, and nothing else runs in that press.
             if (currentRoute == "logout")
             {
                 Shell.Current.GoToAsync("//restaurantList");
             }
             // Pages pushed inside the current item are popped one at a time before any section
             // change happens.
-            if (navStackCount > 1)
+            else if (navStackCount > 1)
             {
                 Shell.Current.Navigation.PopAsync();
             }
