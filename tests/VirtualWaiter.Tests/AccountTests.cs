@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using SQLite;
 using Xunit;
 
 namespace VirtualWaiter.Tests
@@ -21,6 +23,9 @@ namespace VirtualWaiter.Tests
         {
             using var phone = new Phone("jan", "haslo123");
             Assert.Contains("push: subscribed to topic 1", phone.Screen);
+            // The session is kept by its token, not by the password.
+            using (var db = new SQLiteConnection(Path.Combine(phone.Home, "Documents", "EWaiter.db")))
+                Assert.Null(db.ExecuteScalar<string>("select Password from User"));
             Assert.Contains("\njan\n", phone.Do("menu"));
             Assert.DoesNotContain("button: Logowanie", phone.Screen);
 
@@ -80,6 +85,9 @@ namespace VirtualWaiter.Tests
             phone.Tap("button: Rejestracja");
             FillRegistration(phone, "ola@example.com", "ola", "tajne12", "tajne12");
             phone.Tap("button: Zeskanuj");
+            // Text that is not a referral code leaves the camera open.
+            Assert.DoesNotContain("app crashed", phone.Do("scan hello"));
+            Assert.Contains("(camera: point it at a QR code)", phone.Screen);
             Assert.Contains("Zeskanowano kod QR!", phone.Do("scan {\"id\":1,\"systemName\":\"ewaiter\"}"));
             phone.Tap("button: Zarejestruj");
 
