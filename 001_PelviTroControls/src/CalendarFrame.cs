@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -240,6 +241,24 @@ namespace PelviTro.Controls
         }
 
         /// <summary>
+        /// Redraws the days when a busy or holiday collection is set or its dates change. The
+        /// constructor sets both before the grid exists and draws once it is built; a binding sets
+        /// null until its source is there, which is not drawn.
+        /// </summary>
+        private static void OnDatesChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var control = (CalendarFrame)bindable;
+            if (oldValue is ObservableCollection<DateTime> oldDates)
+                oldDates.CollectionChanged -= control.DatesCollectionChanged;
+            if (newValue is ObservableCollection<DateTime> newDates)
+                newDates.CollectionChanged += control.DatesCollectionChanged;
+            if (control.grid != null && newValue != null)
+                control.RefreshCalendar();
+        }
+
+        void DatesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => RefreshCalendar();
+
+        /// <summary>
         /// The old value is passed on so SelectDay can restore the colour of the previously
         /// highlighted day.
         /// </summary>
@@ -253,7 +272,7 @@ namespace PelviTro.Controls
 
         /// <summary>
         /// Updates the heading and moves the highlight to Date. The highlight is only moved when
-        /// Date lies in the displayed month; otherwise only the heading changes.
+        /// Date lies in the displayed month; otherwise the old highlight is removed.
         /// </summary>
         void SelectDay(DateTime oldDate)
         {
@@ -285,16 +304,9 @@ namespace PelviTro.Controls
                                     frame.BackgroundColor = Color.Accent;
                                     if (selectedDayFrame != null)
                                     {
-                                        selectedDayFrame.BackgroundColor = Color.Transparent;
-                                        var lbl2 = selectedDayFrame.Content as Label;
-                                        // The previous cell gets the error colour back only when
-                                        // the old date was a Sunday. Every other day goes back to
-                                        // the default colour.
-                                        lbl2.TextColor = oldDate.DayOfWeek switch
-                                        {
-                                            DayOfWeek.Sunday => (Color)App.Current.Resources["ErrorColor"],
-                                            _ => default
-                                        };
+                                        // The previous cell is drawn again as an unselected day,
+                                        // in its holiday, busy, grey or default colour.
+                                        AddDayToCalendar(oldDate.Day.ToString(), Grid.GetColumn(selectedDayFrame), Grid.GetRow(selectedDayFrame));
                                     }
                                     selectedDayFrame = frame;
 
@@ -303,6 +315,12 @@ namespace PelviTro.Controls
                         }
                     }
                 }
+            }
+            else if (selectedDayFrame != null)
+            {
+                // Date left the displayed month, so its old cell is drawn unselected.
+                AddDayToCalendar(oldDate.Day.ToString(), Grid.GetColumn(selectedDayFrame), Grid.GetRow(selectedDayFrame));
+                selectedDayFrame = null;
             }
         }
 
@@ -517,7 +535,8 @@ namespace PelviTro.Controls
            returnType: typeof(ObservableCollection<DateTime>),
            declaringType: typeof(CalendarFrame),
            defaultBindingMode: BindingMode.TwoWay,
-           defaultValue: null);
+           defaultValue: null,
+           propertyChanged: OnDatesChanged);
 
 
         public static readonly BindableProperty BusyDatesProperty = BindableProperty.Create(
@@ -525,7 +544,8 @@ namespace PelviTro.Controls
             returnType: typeof(ObservableCollection<DateTime>),
             declaringType: typeof(CalendarFrame),
             defaultBindingMode: BindingMode.TwoWay,
-            defaultValue: null);
+            defaultValue: null,
+            propertyChanged: OnDatesChanged);
 
         /// <summary>
         /// With the default MinDate of today, earlier days are drawn grey and cannot be selected.

@@ -93,6 +93,19 @@ namespace VirtualWaiter.Tests
             Assert.Equal(fifteenth, calendar.Date);
             Assert.Equal(Color.White, Day(15).TextColor);
             Assert.Contains($", 15 ", All(calendar).OfType<Label>().First().Text);
+
+            // Busy and holiday days given later are drawn at once; a Date in another month
+            // leaves no highlight here.
+            var monday = Enumerable.Range(1, 7).Select(d => fifteenth.AddDays(d)).First(d => d.DayOfWeek == DayOfWeek.Monday);
+            Do(() =>
+            {
+                calendar.BusyDates.Add(monday);
+                calendar.HolidayDates = new System.Collections.ObjectModel.ObservableCollection<DateTime> { monday.AddDays(1) };
+                calendar.Date = DateTime.Today;
+            });
+            Assert.Equal(Color.Orange, Day(monday.Day).TextColor);
+            Assert.Equal(Color.FromHex("#F00033"), Day(monday.Day + 1).TextColor);
+            Assert.Equal(Color.Transparent, ((View)Day(15).Parent).BackgroundColor);
         }
 
         [Fact]
