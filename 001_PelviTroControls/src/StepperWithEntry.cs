@@ -21,10 +21,10 @@ namespace PelviTro.Controls
         public int MaxValue { get; set; } = int.MaxValue;
 
         /// <summary>
-        /// Starts at 1 while StartValueProperty defaults to 0 and the entry starts empty, so until
-        /// StartValue is set the shown text and this value can differ.
+        /// Starts at 0, StartValueProperty's default, and the entry shows it, so a StartValue of 0,
+        /// which runs no change callback, is already shown.
         /// </summary>
-        public int CurrentValue { get; private set; } = 1;
+        public int CurrentValue { get; private set; } = 0;
 
         public StepperWithEntry()
         {
@@ -103,6 +103,7 @@ namespace PelviTro.Controls
                 Keyboard = Keyboard.Numeric,
                 HorizontalTextAlignment = TextAlignment.Center,
                 BindingContext = this,
+                Text = CurrentValue.ToString(),
             };
             // MaxLength defaults to 3, so typed input is limited to three characters even when
             // MaxValue is larger.

@@ -109,6 +109,18 @@ namespace VirtualWaiter.Tests
         }
 
         [Fact]
+        public void StepperStepsUpFromAStartValueOfZero()
+        {
+            var stepper = Ui(() => new StepperWithEntry { MaxValue = 999, StartValue = 0 });
+            var changes = new List<(int, int)>();
+            stepper.ValueChanged += (s, e) => changes.Add((e.OldValue, e.NewValue));
+            Assert.Equal("0", stepper.GetText());
+            Do(() => Click(All(stepper).OfType<Button>().Last()));
+            Assert.Equal(("1", 1), (stepper.GetText(), stepper.CurrentValue));
+            Assert.Equal(new[] { (0, 1) }, changes);
+        }
+
+        [Fact]
         public void EditorFrameFloatsItsHintAndShowsItsValidationMessage()
         {
             var frame = Ui(() => new EditorFrame { PlaceholderText = "Uwagi do zamówienia", ValidationErrorText = "Wpisz uwagi" });
