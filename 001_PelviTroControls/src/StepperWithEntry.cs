@@ -259,11 +259,10 @@ namespace PelviTro.Controls
 
         private void SetNumber(int value, bool invoke = true)
         {
-            // The equality check runs before clamping, so a request outside the limits while
-            // already at the limit returns early; a request that clamps to the current value still
-            // proceeds and raises ValueChanged with OldValue equal to NewValue. Example: MaxValue
-            // 10, CurrentValue 9, value 12 clamps to 10 and fires; a second request of 11 then
-            // clamps to 10 and fires again with 10 to 10.
+            // The equality check runs before clamping, so a request that clamps to the current
+            // value still rewrites the field, but raises ValueChanged and the command only when
+            // the value really changed. Example: MaxValue 10, CurrentValue 10, a request of 11
+            // puts 10 back in the field and fires nothing.
             if (value.Equals(CurrentValue)) return;
             if (value < MinValue) value = MinValue;
             if (value > MaxValue) value = MaxValue;
@@ -272,7 +271,7 @@ namespace PelviTro.Controls
             var args = new ValueChangedEventArgs { OldValue = CurrentValue, NewValue = value };
             CurrentValue = value;
             entry.Text = CurrentValue.ToString();
-            if (invoke)
+            if (invoke && args.OldValue != args.NewValue)
             {
                 ValueChanged?.Invoke(this, args);
                 // The command runs without a CanExecute check and receives
