@@ -120,14 +120,14 @@ namespace PelviTro.Controls
             // This also fires when IsChecked is set from code or a binding, not only on a tap.
             checkBox.CheckedChanged += async (object s, CheckedChangedEventArgs e) =>
             {
-                // While an animation is still running, a further change still updates IsChecked
-                // but raises no CheckedChanged, so listeners can miss a toggle.
+                // Every change is raised at once, in order; only the animation is skipped while
+                // one is still running.
+                CheckedChanged?.Invoke(this, e);
                 if (IsBusy) return;
                 IsBusy = true;
                 try
                 {
                     await this.TapAnimation();
-                    CheckedChanged?.Invoke(this, e);
                 }
                 catch (Exception)
                 {
@@ -135,8 +135,8 @@ namespace PelviTro.Controls
                 }
                 finally
                 {
-                    // Cleared in finally so a failing handler does not leave the control ignoring
-                    // every later change.
+                    // Cleared in finally so a failing animation does not leave the control without
+                    // any later one.
                     IsBusy = false;
                 }
             };

@@ -190,6 +190,9 @@ namespace VirtualWaiter.Tests
             Assert.Single(Jan(phone).Addresses);
 
             phone.Fill("Ulica", "Floriańska");
+            // a phone typed and cleared again is saved empty, and the address still opens to edit
+            phone.Fill("Telefon", "6");
+            phone.Fill("Telefon", "");
             Assert.Contains("alert: Sukces: Adres został dodany", phone.Tap("button: Zapisz"));
             Assert.Contains("- Anna , Floriańska 5, 31-019 Kraków", phone.Do("ok"));
             Assert.Equal("Floriańska", Jan(phone).Addresses.Last().Street);

@@ -220,6 +220,31 @@ namespace VirtualWaiter.Tests
             Assert.Equal(new object[] { "Zupa dnia", "" }, Convert(new HtmlToStringConverter(), "<p>Zupa <b>dnia</b></p>", null));
         }
 
+        [Fact]
+        public void CheckboxWithTextRaisesEveryChange()
+        {
+            var box = Ui(() => new CheckboxWithText { Text = "Akceptuję regulamin" });
+            var raised = new List<bool>();
+            box.CheckedChanged += (s, e) => raised.Add(e.Value);
+            Do(() =>
+            {
+                Tap(box);
+                Tap(box);
+            });
+            Assert.False(box.IsChecked);
+            Assert.Equal(new[] { true, false }, raised);
+        }
+
+        [Fact]
+        public void MaskedEntryFillsTheMaskAndTakesAReset()
+        {
+            var entry = Ui(() => new Entry { Behaviors = { new PelviTro.Behaviors.MaskedBehavior { Mask = "+48 XXX XXX XXX" } } });
+            Do(() => entry.Text = "6");
+            Assert.Equal("+48 6", entry.Text);
+            Do(() => entry.Text = null);
+            Assert.Null(entry.Text);
+        }
+
         public class SearchModel
         {
             public string Query { get; set; }

@@ -14,6 +14,9 @@ namespace PelviTro.Behaviors
         {
             var entry = sender as Entry;
             var text = entry.Text;
+            // Cleared or reset text (null or empty) has no typed character to mask.
+            if (String.IsNullOrEmpty(text))
+                return;
             // When the text reaches the mask's length, MaxLength is set to that length so no more
             // can be typed.
             if (!String.IsNullOrWhiteSpace(Mask))
