@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -95,6 +96,14 @@ namespace PelviTro.Controls
             }
         }
 
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            // Text set later, by code or a binding, is upper-cased too. Set as a renderer does, so
+            // a binding or resource on Text stays and can update it again.
+            if (propertyName == TextProperty.PropertyName && ToUpper) ((IElementController)this).SetValueFromRenderer(TextProperty, Text?.ToUpper());
+        }
+
         static void OnToUpperChanged(BindableObject bindable, object oldValue, object newValue)
         {
             // Upper-casing replaces Text itself, so turning ToUpper off does not bring the old
@@ -102,7 +111,7 @@ namespace PelviTro.Controls
             if (newValue == null) return;
 
             var c = (ClickableLabel)bindable;
-            if ((bool)newValue) c.Text = c.Text?.ToUpper();
+            if ((bool)newValue) ((IElementController)c).SetValueFromRenderer(TextProperty, c.Text?.ToUpper());
         }
     }
 }

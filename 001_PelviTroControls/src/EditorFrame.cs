@@ -56,7 +56,8 @@ namespace PelviTro.Controls
                 BindingContext = this
             };
             placeholderLabel.SetBinding(Label.TextProperty, nameof(PlaceholderText));
-            placeholderLabel.SetBinding(Label.StyleProperty, nameof(PlaceholderStyle));
+            // With no PlaceholderStyle set, the label keeps the RobotoLight style above.
+            placeholderLabel.SetBinding(Label.StyleProperty, new Binding(nameof(PlaceholderStyle)) { TargetNullValue = placeholderLabel.Style });
             placeholderLabel.SetBinding(Label.FontAttributesProperty, nameof(PlaceholderFontAttributes));
 
             editorControl = new Editor
@@ -275,6 +276,7 @@ namespace PelviTro.Controls
 
                 self.placeholderLabel.FontSize = self.PlaceholderMaxFontSize;
                 self.placeholderLabel.VerticalOptions = LayoutOptions.Center;
+                self.placeholderLabel.TranslationY = 0;
             }
             else if (String.IsNullOrWhiteSpace((string)oldValue)
                && !String.IsNullOrWhiteSpace((string)newValue))

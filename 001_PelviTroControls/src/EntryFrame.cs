@@ -68,6 +68,7 @@ namespace PelviTro.Controls
             entryControl.SetBinding(InputView.KeyboardProperty, "Keyboard");
             entryControl.SetBinding(VisualElement.IsEnabledProperty, "IsEnabled");
             entryControl.SetBinding(Entry.FontSizeProperty, "FontSize");
+            entryControl.SetBinding(Entry.TextColorProperty, "TextColor");
 
             entryControl.Focused += OnEntryControlFocused;
             entryControl.Unfocused += OnEntryControlUnfocused;
