@@ -190,7 +190,7 @@ namespace VirtualWaiter.Tests
             Assert.Single(Jan(phone).Addresses);
 
             phone.Fill("Ulica", "Floriańska");
-            // a phone typed and cleared again is saved empty, and the address still opens to edit
+            // A phone typed and cleared again is saved empty, and the address still opens to edit.
             phone.Fill("Telefon", "6");
             phone.Fill("Telefon", "");
             Assert.Contains("alert: Sukces: Adres został dodany", phone.Tap("button: Zapisz"));
