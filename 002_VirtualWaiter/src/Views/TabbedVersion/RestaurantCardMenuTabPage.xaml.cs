@@ -61,8 +61,9 @@ namespace VirtualWaiter.Views.TabbedVersion
 
                 needSelectRestaurantView.IsVisible = false;
                 NeedLogin.IsVisible = false;
-                // List view visibility is reset only on the first appearance, so the card/list
-                // choice the user made survives later returns to the tab.
+                // The first appearance shows the card view; later ones show the view the switch
+                // stands for, so the card/list choice the user made survives later returns to the
+                // tab, also after both views were hidden while no restaurant was chosen.
                 if (IsFirstLoad)
                 {
                     List.IsVisible = Tags.IsVisible = Kategorie.IsVisible = Stars.IsVisible = true;
@@ -71,6 +72,8 @@ namespace VirtualWaiter.Views.TabbedVersion
                 else
                 {
                     Tags.IsVisible = Kategorie.IsVisible = Stars.IsVisible = true;
+                    List.IsVisible = !switchButton.Checked;
+                    listView.IsVisible = switchButton.Checked;
                 }
 
                 MyStar1.Text = MyStar2.Text = MyStar3.Text = MyStar4.Text = MyStar5.Text = "\uDB81\uDCCE";
