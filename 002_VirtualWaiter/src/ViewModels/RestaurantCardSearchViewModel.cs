@@ -242,6 +242,7 @@ namespace VirtualWaiter.ViewModels
             }
             finally
             {
+                IsListEmpty = DishesAllList.Count == 0;
                 IsBusy = false;
             }
         }

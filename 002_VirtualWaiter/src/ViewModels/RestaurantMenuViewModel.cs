@@ -174,6 +174,10 @@ namespace VirtualWaiter.ViewModels
 
         async void ExecuteRefreshCommand(object p)
         {
+            // Dropped while a category's dishes are loading, as a second category tap is.
+            if (IsBusy)
+                return;
+
             await this.LoadAsync();
         }
 
@@ -416,6 +420,7 @@ namespace VirtualWaiter.ViewModels
             }
             finally
             {
+                IsListEmpty = DishGroups.Count == 0;
                 IsBusy = false;
             }
         }

@@ -211,9 +211,9 @@ namespace VirtualWaiter.ViewModels
 
                             if (placemark != null)
                             {
-                                // The entry's text comes from the Placemark property, while the
-                                // entry holds the placemark found for the device position.
-                                string finalLocation = Placemark?.Locality + ", " + Placemark?.Thoroughfare;
+                                // The entry's text and placemark are both those found for the
+                                // device position.
+                                string finalLocation = placemark.Locality + ", " + placemark.Thoroughfare;
                                 MyGeolocations.Add(new SearchItemModel()
                                 {
                                     Name = finalLocation,

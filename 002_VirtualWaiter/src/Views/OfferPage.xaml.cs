@@ -13,13 +13,14 @@ namespace VirtualWaiter.Views
         public OfferPage()
         {
             InitializeComponent();
-
-            DatabaseHelper.ShoppingCardChanged += (s, e) => RefreshBadges();
         }        
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();      
+
+            // Subscribed only while shown, so the static event keeps no page alive.
+            DatabaseHelper.ShoppingCardChanged += OnShoppingCardChanged;
             
             // An empty API URL means no restaurant is chosen yet, so the prompt view covers the
             // list and nothing is loaded.
@@ -47,6 +48,14 @@ namespace VirtualWaiter.Views
                 }                
             }
         }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DatabaseHelper.ShoppingCardChanged -= OnShoppingCardChanged;
+        }
+
+        private void OnShoppingCardChanged(object sender, EventArgs e) => RefreshBadges();
 
          private void RefreshBadges()
          {

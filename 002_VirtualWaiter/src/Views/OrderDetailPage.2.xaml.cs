@@ -100,7 +100,7 @@ namespace VirtualWaiter.Views
             header.Children.Add(paymentMethodRadio);
 
             var productsIcon = CreateIconWithText("clipboard_list.svg", iconWithTextStyle);
-            productsIcon.Text = (string)FromApplicationResources("products");
+            productsIcon.SetDynamicResource(IconWithText.TextProperty, "products");
             header.Children.Add(productsIcon);
 
             // Footer: costs and payment

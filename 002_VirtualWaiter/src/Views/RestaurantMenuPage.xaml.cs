@@ -12,18 +12,14 @@ namespace VirtualWaiter.Views
         public RestaurantMenuPage()
         {
             InitializeComponent();
-
-            // Subscribes to a static event, so the handler keeps this page reachable for as long
-            // as DatabaseHelper lives; every new instance adds another handler.
-            DatabaseHelper.ShoppingCardChanged += (s, e) =>
-            {
-                this.RefreshBadges();
-            };
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+
+            // Subscribed only while shown, so the static event keeps no page alive.
+            DatabaseHelper.ShoppingCardChanged += OnShoppingCardChanged;
 
             if (string.IsNullOrEmpty(BaseViewModel.HttpConnection.CurrentApiUrl))
             {
@@ -45,6 +41,14 @@ namespace VirtualWaiter.Views
                 }
             } 
         }
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DatabaseHelper.ShoppingCardChanged -= OnShoppingCardChanged;
+        }
+
+        private void OnShoppingCardChanged(object sender, EventArgs e) => this.RefreshBadges();
+
         private async void RefreshBadges()
         {
             try

@@ -23,11 +23,16 @@ namespace VirtualWaiter.Views
         {
             base.OnAppearing();
             await viewModel.LoadAsync();
-           // This only hides the list when the whole menu is empty; nothing here shows it again.
+           // Hides the list when the whole menu is empty, and shows it again when it is not.
            if(viewModel.DishesAllList.Count==0)
             {
                 Lista.IsVisible = false;
                 BrakWnikow.IsVisible = true;
+            }
+            else
+            {
+                Lista.IsVisible = true;
+                BrakWnikow.IsVisible = false;
             }
         }
 

@@ -31,15 +31,14 @@ namespace VirtualWaiter.Views.TabbedVersion
             Kategorie.ItemTemplate = CreateCategoryTemplate();
             listView.GroupHeaderTemplate = new DataTemplate(LoadHeaderCell);
             listView.ItemTemplate = new DataTemplate(new MenuItemTemplate(this).LoadDataTemplate);
-
-            // The handler captures this page, so the static event keeps the page alive for the
-            // lifetime of DatabaseHelper.
-            DatabaseHelper.ShoppingCardChanged += (s, e) => { RefreshBadges(); };
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+
+            // Subscribed only while shown, so the static event keeps no page alive.
+            DatabaseHelper.ShoppingCardChanged += OnShoppingCardChanged;
 
             // With no API URL set, a restaurant must be chosen before the menu can load, so all
             // menu views are hidden and the prompts are shown instead.
@@ -101,6 +100,14 @@ namespace VirtualWaiter.Views.TabbedVersion
                 viewModel.IsBusy = false;
             }
         }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DatabaseHelper.ShoppingCardChanged -= OnShoppingCardChanged;
+        }
+
+        void OnShoppingCardChanged(object sender, EventArgs e) => RefreshBadges();
 
         async void RefreshBadges()
         {
