@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using VirtualWaiter.Models;
+using VirtualWaiter.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -40,7 +41,7 @@ namespace VirtualWaiter.Popups
         /// Only the code path that closes the dialog; the XAML declares no tap for it and
         /// background clicks are disabled.
         /// </summary>
-        void OnCancelTapped(object sender, EventArgs e)
+        async void OnCancelTapped(object sender, EventArgs e)
         {
             // Guards against double taps while a pop is running.
             if (IsBusy)
@@ -52,7 +53,7 @@ namespace VirtualWaiter.Popups
 
             try
             {
-                PopupNavigation.Instance.PopAsync();
+                await PopupNavigation.Instance.PopAsync();
             }
             catch (Exception) { }
             finally
@@ -61,7 +62,7 @@ namespace VirtualWaiter.Popups
             }
         }
 
-        void OnConfirmTapped(object sender, EventArgs e)
+        async void OnConfirmTapped(object sender, EventArgs e)
         {
             if (IsBusy)
             {
@@ -72,12 +73,15 @@ namespace VirtualWaiter.Popups
 
             try
             {
-                // Raised with null args, not EventArgs.Empty; handlers must not read e. Exceptions
-                // from handlers are swallowed, and the popup is not popped here, so a handler must
-                // close it.
+                // Raised with null args, not EventArgs.Empty; handlers must not read e. An exception
+                // from a handler is shown as an error, and the popup is not popped here, so a
+                // handler must close it.
                 Confirmed?.Invoke(this, null);
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
+            }
             finally
             {
                 IsBusy = false;

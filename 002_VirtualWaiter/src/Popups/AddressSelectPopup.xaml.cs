@@ -63,7 +63,7 @@ namespace VirtualWaiter.Popups
             return true;
         }
 
-        private void OnCancelTapped(object sender, EventArgs e)
+        private async void OnCancelTapped(object sender, EventArgs e)
         {
             if (IsBusy)
             {
@@ -72,7 +72,7 @@ namespace VirtualWaiter.Popups
             IsBusy = true;
             try
             {
-                PopupNavigation.Instance.PopAsync(true);
+                await PopupNavigation.Instance.PopAsync(true);
             }
             catch (Exception ex)
             {
@@ -83,7 +83,7 @@ namespace VirtualWaiter.Popups
             }
         }
 
-        private void OnConfirmTapped(object sender, EventArgs e)
+        private async void OnConfirmTapped(object sender, EventArgs e)
         {
             if (IsBusy)
             {
@@ -97,6 +97,7 @@ namespace VirtualWaiter.Popups
             }
             catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
             finally
             {

@@ -3,6 +3,7 @@ using Rg.Plugins.Popup.Pages;
 using System;
 
 using VirtualWaiter.Helpers;
+using VirtualWaiter.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -80,6 +81,7 @@ namespace VirtualWaiter.Popups
             }
             catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
             finally
             {
