@@ -45,8 +45,8 @@ namespace VirtualWaiter.Tests
             phone.Do("ok");
             var tomorrow = DateTime.Today.AddDays(1);
             phone.Pick("date:", tomorrow.ToString("yyyy-MM-dd"));
-            var slot = Choices(phone, "Godzina")[0];
-            phone.Pick("choice:", slot);
+            // The last slot, 01:00, is after midnight: the night after the chosen date.
+            phone.Pick("choice:", Choices(phone, "Godzina")[^1]);
             phone.Pick("stepper:", "3");
             Assert.Equal(new[] { "Stolik 2", "Stolik 3" }, Choices(phone, "Nr stolika"));
             phone.Pick("[Stolik 2", "Stolik 2");
@@ -56,7 +56,7 @@ namespace VirtualWaiter.Tests
             Assert.Contains("alert: Sukces: Rezerwacja w trakcie realizacji", phone.Screen);
             var reservation = Assert.Single(phone.Store.Reservations);
             Assert.Equal((142L, 3, "Jan", "+48600100200", "Przy oknie"), (reservation.TableId, reservation.PeopleNumber, reservation.FirstName, reservation.PhoneNumber, reservation.Description));
-            Assert.Equal(tomorrow.Add(TimeSpan.Parse(slot)), reservation.Start);
+            Assert.Equal(tomorrow.AddDays(1).AddHours(1), reservation.Start);
         }
 
         [Fact]

@@ -249,12 +249,13 @@ namespace VirtualWaiter.ViewModels
                 // throws while the request is built, which ends in the generic alert.
                 if (SelectedTable != null)
                 {
-                    // Start is sent as a local date and time string, e.g. 2024-05-10 18:30:00.
+                    // Start is sent as a local date and time string, e.g. 2024-05-10 18:30:00; a
+                    // slot after midnight falls on the next day.
                     var request = new PostCreateReservationRequest()
                     {
                         UserId = DatabaseHelper.GetCurrentUser().UserId,
                         TableId = SelectedTable.Id,
-                        Start = Date.ToString("yyyy-MM-dd") + " " + SelectedDeliveryTime.Time.Value.ToString(@"hh\:mm\:ss"),
+                        Start = Date.Date.Add(SelectedDeliveryTime.Time.Value).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
                         PeopleNumber = PeopleCount,
                         FirstName = FirstName,
                         PhoneNumber = PhoneNumber,
@@ -352,7 +353,9 @@ namespace VirtualWaiter.ViewModels
                     DeliveryTimeItems.Add(new DeliveryTimeModel()
                     {
                         Name = time.TimeOfDay.ToString(@"hh\:mm", System.Globalization.CultureInfo.InvariantCulture),
-                        Time = time.TimeOfDay
+                        // Counted from the start of the opening day, so a slot after midnight
+                        // keeps its day.
+                        Time = time - firstDayStartTime.Value.Date
                     });
 
                     time += new TimeSpan(0, 30, 0);
