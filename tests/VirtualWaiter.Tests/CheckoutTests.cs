@@ -138,6 +138,25 @@ namespace VirtualWaiter.Tests
         }
 
         [Fact]
+        public void AddressChangedElsewhereIsOfferedWhenThePageComesBack()
+        {
+            using var phone = new Phone("jan", "haslo123");
+            // A saved address without a surname, whose phone changes while the scanner is open.
+            var address = phone.Store.Data.Users[0].Addresses[0];
+            address.Surname = null;
+            CheckOut(phone);
+            phone.Tap("Do stolika");
+            phone.Tap("Zeskanuj");
+            address.Phone = "+48600999888";
+            phone.Do("scan {\"type\":\"table\",\"number\":\"2\"}");
+            Assert.DoesNotContain("alert:", phone.Screen);
+            phone.Tap("Dostawa pod adres");
+            phone.Tap("Gotówka");
+            phone.Pick("choice: Wybierz adres", "Jan , Rynek Główny 1, 31-042 Kraków");
+            Assert.Contains("input: +48600999888", phone.Screen);
+        }
+
+        [Fact]
         public void AddressAddedDuringCheckoutIsOfferedAndSentWithTheBill()
         {
             using var phone = new Phone("jan", "haslo123");

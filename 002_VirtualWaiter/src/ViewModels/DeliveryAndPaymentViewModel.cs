@@ -622,16 +622,15 @@ namespace VirtualWaiter.ViewModels
                     {
                         if (needRefresh)
                             break;
-                        // Equals is called on the current item's fields, so a null field throws
-                        // and the generic alert is shown.
-                        if (!(Addresses[i].BuildingNumber.Equals(tmp[i].BuildingNumber) &&
-                              Addresses[i].City.Equals(tmp[i].City) &&
-                              Addresses[i].Street.Equals(tmp[i].Street) &&
-                              Addresses[i].PostCode.Equals(tmp[i].PostCode) &&
-                              Addresses[i].Name.Equals(tmp[i].Name) &&
-                              Addresses[i].Surname.Equals(tmp[i].Surname) &&
-                              Addresses[i].PhoneNumber.Equals(tmp[i].PhoneNumber) &&
-                              Addresses[i].LabelText.Equals(tmp[i].LabelText)))
+                        // string.Equals, so a field left empty (null) compares without throwing.
+                        if (!(string.Equals(Addresses[i].BuildingNumber, tmp[i].BuildingNumber) &&
+                              string.Equals(Addresses[i].City, tmp[i].City) &&
+                              string.Equals(Addresses[i].Street, tmp[i].Street) &&
+                              string.Equals(Addresses[i].PostCode, tmp[i].PostCode) &&
+                              string.Equals(Addresses[i].Name, tmp[i].Name) &&
+                              string.Equals(Addresses[i].Surname, tmp[i].Surname) &&
+                              string.Equals(Addresses[i].PhoneNumber, tmp[i].PhoneNumber) &&
+                              string.Equals(Addresses[i].LabelText, tmp[i].LabelText)))
                         {
                             needRefresh = true;
                             break;
