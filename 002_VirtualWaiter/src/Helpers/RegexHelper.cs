@@ -6,8 +6,8 @@ namespace VirtualWaiter.Helpers
     {
         public static bool ValidEmailAddress(string text)
         {
-            const string pattern = @"[a-z0-9_.-]+@[a-z0-9_.-]+\.\w{2,4}";
-            return text != null && Regex.IsMatch(text, pattern);
+            const string pattern = @"^[a-z0-9_.-]+@[a-z0-9_.-]+\.\w{2,4}$";
+            return text != null && Regex.IsMatch(text, pattern, RegexOptions.IgnoreCase);
         }
 
         /// <summary>
