@@ -8,7 +8,7 @@ namespace VirtualWaiter.ViewModels
 {
     /// <summary>
     /// Lists the guest's past bills as OrderModel rows; IsEmpty drives the empty-list view and is
-    /// set only after a load that did not throw.
+    /// set after every load, also one that threw.
     /// </summary>
     public class OrdersViewModel : ShellNavigationViewModel
     {
@@ -127,7 +127,7 @@ namespace VirtualWaiter.ViewModels
 
                             // CreatedAt and Paid are read with .Value and a cast, so a bill
                             // missing either throws, and the catch below then ends the whole load
-                            // with the rows added so far.
+                            // with the rows added so far and an error alert.
                             Items.Add(new OrderModel
                             {
                                 Id = (long)bill.Id,
@@ -158,6 +158,8 @@ namespace VirtualWaiter.ViewModels
             }
             catch (Exception)
             {
+                IsEmpty = Items.Count < 1;
+                await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
             finally
             {
