@@ -135,7 +135,7 @@ namespace VirtualWaiter.Tests
             phone.Tap("Pierogi ruskie");
             Assert.Contains("Status zamówienia\nNowe\nSposób dostawy\n(o) Dostawa pod adres (disabled)\nSposób płatności\n(o) Gotówka (disabled)", phone.Screen);
             Assert.Contains("- 1 | Pierogi ruskie | 30.00 PLN | 9 sztuk, skwarki\nKoszt dostawy 6.00 PLN", phone.Screen);
-            Assert.Contains("Wykorzystane punkty: 300\nKoszt opakowania 1.00 PLN\nSuma 34 PLN", phone.Screen);
+            Assert.Contains("Wykorzystane punkty: 300\nKoszt opakowania 1.00 PLN\nSuma 34.00 PLN", phone.Screen);
         }
 
         [Fact]

@@ -395,12 +395,12 @@ namespace VirtualWaiter.ViewModels
                         if (!Points.Equals("0") || !Points.Equals("0.0") || !Points.Equals("0.00"))
                         {
                             // Example: 250 points gives 2.50 off, rounded to 2 decimals, so a
-                            // total of 40.00 shows 37.5. double.Parse uses the current culture,
+                            // total of 40.00 shows 37.50. decimal.Parse uses the current culture,
                             // unlike the invariant parsing above.
-                            double pts = double.Parse(Points);
+                            decimal pts = decimal.Parse(Points);
                             pts = pts / 100;
                             pts = Math.Round(pts, 2);
-                            double spW = double.Parse(SummaryPrice);
+                            decimal spW = decimal.Parse(SummaryPrice);
                             SummaryPrice = (spW - pts).ToString();
                         }
                     }
