@@ -13,16 +13,22 @@ namespace VirtualWaiter.Tests
 
         // The first slot: an hour after the Trattoria opens (10:00) or after now rounded up to the
         // step, whichever is later.
-        static string FirstSlot(DateTime now, int step)
+        static DateTime FirstSlot(DateTime now, int step)
         {
             var rounded = now.Date.AddHours(now.Hour).AddMinutes((now.Minute + step - 1) / step * step);
             var open = now.Date.AddHours(10);
-            return (rounded > open ? rounded : open).AddHours(1).ToString("HH:mm");
+            return (rounded > open ? rounded : open).AddHours(1);
         }
 
         static void AssertSlots(string[] slots, DateTime before, int step, string last)
         {
-            Assert.Contains(slots[0], new[] { FirstSlot(before, step), FirstSlot(DateTime.Now, step) });
+            // No slot when the first would come after the last, a time of today.
+            if (slots.Length == 0)
+            {
+                Assert.True(FirstSlot(DateTime.Now, step) > before.Date.Add(TimeSpan.Parse(last)));
+                return;
+            }
+            Assert.Contains(slots[0], new[] { FirstSlot(before, step).ToString("HH:mm"), FirstSlot(DateTime.Now, step).ToString("HH:mm") });
             var times = slots.Select(TimeSpan.Parse).ToList();
             Assert.All(times.Skip(1).Zip(times), p => Assert.Equal(step, ((p.First - p.Second).TotalMinutes + 1440) % 1440));
             if (slots.Length > 1)

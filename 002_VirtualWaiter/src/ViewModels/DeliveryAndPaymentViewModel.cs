@@ -491,16 +491,15 @@ namespace VirtualWaiter.ViewModels
                     //wiec 21:00.
                     var end_time_limiter = (end_of_day.Value.DateTime).Add(-deliveryTimeMargin);
 
-                    // This is a do-while loop, so at least one slot is always added, even when the
-                    // first slot is already past end_time_limiter.
-                    do
+                    // No slot is added when the first one is already past end_time_limiter.
+                    while (current_time <= end_time_limiter)
                     {
 
                         // Only TimeOfDay is sent, so slots that cross midnight wrap back to small
                         // hours.
                         DeliveryTimeItems.Add(new DeliveryTimeModel() { Name = current_time.TimeOfDay.ToString(@"hh\:mm", System.Globalization.CultureInfo.InvariantCulture), Time = current_time.TimeOfDay });
                         current_time += new TimeSpan(0, 15, 0);
-                    } while (current_time <= end_time_limiter);
+                    }
                 }
 
             }
@@ -800,7 +799,7 @@ namespace VirtualWaiter.ViewModels
                     TableNumber = TableNumber,
                     PersonalPickup = (SelectedDeliveryMethod.Type == "delivery_personal_pickup"),
                     Phone = PhoneNumber,
-                    DeliveryTime = SelectedDeliveryTime.Time,
+                    DeliveryTime = SelectedDeliveryTime?.Time,
 
 
                 };

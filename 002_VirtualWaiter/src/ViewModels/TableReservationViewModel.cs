@@ -136,8 +136,8 @@ namespace VirtualWaiter.ViewModels
             }
             catch (Exception)
             {
-                // Any failure leaves the time slots and phone number as they were, with no alert.
-                return;
+                // Any failure leaves the time slots and phone number as they were.
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
             finally
             {
@@ -346,9 +346,8 @@ namespace VirtualWaiter.ViewModels
                 time += new TimeSpan(1, 0, 0);
                 var maxTime = lastDayEndTime.Value.DateTime.Add(TimeSpan.FromHours(3));
 
-                // The do-while always adds at least one slot, even when the start time is already
-                // past maxTime.
-                do
+                // No slot is added when the start time is already past maxTime.
+                while (time <= maxTime)
                 {
                     DeliveryTimeItems.Add(new DeliveryTimeModel()
                     {
@@ -360,7 +359,7 @@ namespace VirtualWaiter.ViewModels
 
                     time += new TimeSpan(0, 30, 0);
 
-                } while (time <= maxTime);
+                }
             }
         }
     }
