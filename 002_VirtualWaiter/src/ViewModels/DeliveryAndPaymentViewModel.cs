@@ -491,16 +491,15 @@ namespace VirtualWaiter.ViewModels
                     //wiec 21:00.
                     var end_time_limiter = (end_of_day.Value.DateTime).Add(-deliveryTimeMargin);
 
-                    // This is a do-while loop, so at least one slot is always added, even when the
-                    // first slot is already past end_time_limiter.
-                    do
+                    // No slot is added when the first one is already past end_time_limiter.
+                    while (current_time <= end_time_limiter)
                     {
 
                         // Only TimeOfDay is sent, so slots that cross midnight wrap back to small
                         // hours.
                         DeliveryTimeItems.Add(new DeliveryTimeModel() { Name = current_time.TimeOfDay.ToString(@"hh\:mm", System.Globalization.CultureInfo.InvariantCulture), Time = current_time.TimeOfDay });
                         current_time += new TimeSpan(0, 15, 0);
-                    } while (current_time <= end_time_limiter);
+                    }
                 }
 
             }
@@ -622,16 +621,15 @@ namespace VirtualWaiter.ViewModels
                     {
                         if (needRefresh)
                             break;
-                        // Equals is called on the current item's fields, so a null field throws
-                        // and the generic alert is shown.
-                        if (!(Addresses[i].BuildingNumber.Equals(tmp[i].BuildingNumber) &&
-                              Addresses[i].City.Equals(tmp[i].City) &&
-                              Addresses[i].Street.Equals(tmp[i].Street) &&
-                              Addresses[i].PostCode.Equals(tmp[i].PostCode) &&
-                              Addresses[i].Name.Equals(tmp[i].Name) &&
-                              Addresses[i].Surname.Equals(tmp[i].Surname) &&
-                              Addresses[i].PhoneNumber.Equals(tmp[i].PhoneNumber) &&
-                              Addresses[i].LabelText.Equals(tmp[i].LabelText)))
+                        // string.Equals, so a field left empty (null) compares without throwing.
+                        if (!(string.Equals(Addresses[i].BuildingNumber, tmp[i].BuildingNumber) &&
+                              string.Equals(Addresses[i].City, tmp[i].City) &&
+                              string.Equals(Addresses[i].Street, tmp[i].Street) &&
+                              string.Equals(Addresses[i].PostCode, tmp[i].PostCode) &&
+                              string.Equals(Addresses[i].Name, tmp[i].Name) &&
+                              string.Equals(Addresses[i].Surname, tmp[i].Surname) &&
+                              string.Equals(Addresses[i].PhoneNumber, tmp[i].PhoneNumber) &&
+                              string.Equals(Addresses[i].LabelText, tmp[i].LabelText)))
                         {
                             needRefresh = true;
                             break;
@@ -801,7 +799,7 @@ namespace VirtualWaiter.ViewModels
                     TableNumber = TableNumber,
                     PersonalPickup = (SelectedDeliveryMethod.Type == "delivery_personal_pickup"),
                     Phone = PhoneNumber,
-                    DeliveryTime = SelectedDeliveryTime.Time,
+                    DeliveryTime = SelectedDeliveryTime?.Time,
 
 
                 };
