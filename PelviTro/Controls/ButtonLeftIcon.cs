@@ -15,13 +15,13 @@ namespace PelviTro.Controls
         private readonly Grid grid;
         private readonly SvgIcon leftIcon;
 
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ButtonLeftIcon), (Object)null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ButtonLeftIcon), null, BindingMode.TwoWay);
 
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(ButtonLeftIcon), (Object)null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(ButtonLeftIcon), null, BindingMode.TwoWay);
 
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(ButtonLeftIcon), (Object)null, BindingMode.TwoWay);
+        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(ButtonLeftIcon), null, BindingMode.TwoWay);
 
-        public static readonly BindableProperty IconSourceProperty = BindableProperty.Create(nameof(IconSource), typeof(ImageSource), typeof(ButtonLeftIcon), (Object)null, BindingMode.TwoWay);
+        public static readonly BindableProperty IconSourceProperty = BindableProperty.Create(nameof(IconSource), typeof(ImageSource), typeof(ButtonLeftIcon), null, BindingMode.TwoWay);
 
         public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(ButtonLeftIcon), default(Color), BindingMode.TwoWay);
 

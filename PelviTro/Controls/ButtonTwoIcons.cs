@@ -19,15 +19,15 @@ namespace PelviTro.Controls
         private readonly SvgIcon rightIcon;
         private readonly BoxView underline;
 
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty TextMarginProperty = BindableProperty.Create(nameof(TextMargin), typeof(Thickness), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty LeftIconSourceProperty = BindableProperty.Create(nameof(LeftIconSource), typeof(ImageSource), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty RightIconSourceProperty = BindableProperty.Create(nameof(RightIconSource), typeof(ImageSource), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty UnderlineProperty = BindableProperty.Create(nameof(UnderlineColor), typeof(Color), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty RightIconIsClickableProperty = BindableProperty.Create(nameof(RightIconIsClickable), typeof(bool), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty RightIconCommandProperty = BindableProperty.Create(nameof(RightIconCommand), typeof(ICommand), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
-        public static readonly BindableProperty RightIconCommandParameterProperty = BindableProperty.Create(nameof(RightIconCommandParameter), typeof(Object), typeof(ButtonTwoIcons), (Object)null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextMarginProperty = BindableProperty.Create(nameof(TextMargin), typeof(Thickness), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty LeftIconSourceProperty = BindableProperty.Create(nameof(LeftIconSource), typeof(ImageSource), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty RightIconSourceProperty = BindableProperty.Create(nameof(RightIconSource), typeof(ImageSource), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty UnderlineColorProperty = BindableProperty.Create(nameof(UnderlineColor), typeof(Color), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty RightIconIsClickableProperty = BindableProperty.Create(nameof(RightIconIsClickable), typeof(bool), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty RightIconCommandProperty = BindableProperty.Create(nameof(RightIconCommand), typeof(ICommand), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
+        public static readonly BindableProperty RightIconCommandParameterProperty = BindableProperty.Create(nameof(RightIconCommandParameter), typeof(Object), typeof(ButtonTwoIcons), null, BindingMode.TwoWay);
 
         public string Text
         {
@@ -77,8 +77,8 @@ namespace PelviTro.Controls
         }
         public Color UnderlineColor
         {
-            get { return (Color)GetValue(UnderlineProperty); }
-            set { SetValue(UnderlineProperty, value); }
+            get { return (Color)GetValue(UnderlineColorProperty); }
+            set { SetValue(UnderlineColorProperty, value); }
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace PelviTro.Controls
             // The clickable flag, command and parameter are bound together. A tap on the right
             // icon therefore runs RightIconCommand with RightIconCommandParameter, as SvgIcon
             // handles it.
-            rightIcon.SetBinding(SvgIcon.IconIsClickableProperty, "RightIconIsClickable");
+            rightIcon.SetBinding(SvgIcon.IsClickableProperty, "RightIconIsClickable");
             rightIcon.SetBinding(SvgIcon.CommandProperty, "RightIconCommand");
             rightIcon.SetBinding(SvgIcon.CommandParameterProperty, "RightIconCommandParameter");
             rightIcon.BindingContext = this;

@@ -35,7 +35,7 @@ namespace PelviTro.Controls
 
         public static readonly BindableProperty TitleTextProperty =
             BindableProperty.Create(nameof(TitleText), typeof(string), typeof(HeaderLabel), null,
-                propertyChanged: OnTitleChanged);
+                propertyChanged: OnTextChanged);
 
         public double TitleFontSize
         {
@@ -54,11 +54,11 @@ namespace PelviTro.Controls
 
         public Color TitleColor
         {
-            get => (Color)GetValue(TitleTextColorProperty);
-            set => SetValue(TitleTextColorProperty, value);
+            get => (Color)GetValue(TitleColorProperty);
+            set => SetValue(TitleColorProperty, value);
         }
 
-        public static readonly BindableProperty TitleTextColorProperty =
+        public static readonly BindableProperty TitleColorProperty =
             BindableProperty.Create(nameof(TitleColor), typeof(Color), typeof(HeaderLabel));
 
         public double SubtitleFontSize
@@ -78,15 +78,15 @@ namespace PelviTro.Controls
 
         public static readonly BindableProperty SubtitleTextProperty =
             BindableProperty.Create(nameof(SubtitleText), typeof(string), typeof(HeaderLabel), null,
-                propertyChanged: OnTitleChanged);
+                propertyChanged: OnTextChanged);
 
         public Color SubtitleColor
         {
-            get => (Color)GetValue(SubtitleTextColorProperty);
-            set => SetValue(SubtitleTextColorProperty, value);
+            get => (Color)GetValue(SubtitleColorProperty);
+            set => SetValue(SubtitleColorProperty, value);
         }
 
-        public static readonly BindableProperty SubtitleTextColorProperty =
+        public static readonly BindableProperty SubtitleColorProperty =
             BindableProperty.Create(nameof(SubtitleColor), typeof(Color), typeof(HeaderLabel));
 
         void RefreshStackLayout(bool addTitle, bool addSubtitle)
@@ -101,7 +101,7 @@ namespace PelviTro.Controls
         /// Shared by TitleText and SubtitleText. It rebuilds the stack from both current texts, so
         /// a null or empty line is removed from the layout entirely rather than left taking space.
         /// </summary>
-        static void OnTitleChanged(BindableObject bindable, object oldValue, object newValue)
+        static void OnTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = (HeaderLabel)bindable;
             control.RefreshStackLayout(!string.IsNullOrEmpty(control.TitleText),

@@ -36,7 +36,7 @@ namespace PelviTro.Controls
         /// Changing IsClickable also sets InputTransparent, so a non-clickable icon passes taps to
         /// whatever is behind it.
         /// </summary>
-        public static readonly BindableProperty IconIsClickableProperty =
+        public static readonly BindableProperty IsClickableProperty =
             BindableProperty.Create(nameof(IsClickable), typeof(bool), typeof(SvgIcon), null,
                 defaultBindingMode: BindingMode.TwoWay, propertyChanged: ChangeIsClickable);
 
@@ -151,8 +151,8 @@ namespace PelviTro.Controls
             if (icon.ReplaceStringMap.ContainsKey(option))
                 icon.ReplaceStringMap.Remove(option);
 
-            var fillHex = Rgb.GetHexFill("stroke", (Color)newValue);
-            icon.ReplaceStringMap.Add(option, fillHex);
+            var strokeHex = Rgb.GetHexFill("stroke", (Color)newValue);
+            icon.ReplaceStringMap.Add(option, strokeHex);
             icon.ReloadImage();
         }
 
@@ -182,8 +182,8 @@ namespace PelviTro.Controls
 
         public bool IsClickable
         {
-            get => (bool)GetValue(IconIsClickableProperty);
-            set => SetValue(IconIsClickableProperty, value);
+            get => (bool)GetValue(IsClickableProperty);
+            set => SetValue(IsClickableProperty, value);
         }
     }
 }
