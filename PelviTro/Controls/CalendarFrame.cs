@@ -172,14 +172,14 @@ namespace PelviTro.Controls
 
                 }
 
-            var bartabela = new ContentView
+            var gridView = new ContentView
             {
                 BackgroundColor = grid.BackgroundColor,
                 Content = grid
             };
 
                 stackLayout.Children.Add(titleLabel);
-                stackLayout.Children.Add(bartabela);
+                stackLayout.Children.Add(gridView);
 
             RefreshCalendar();
             Content = stackLayout;
@@ -277,7 +277,7 @@ namespace PelviTro.Controls
         void SelectDay(DateTime oldDate)
         {
             titleLabel.Text = $"{DayOfWeekToPolish(Date.DayOfWeek)}, {Date.Day} {IntToMonth(Date.Month, true)} {Date.Year}";
-            if ((displayingMonth.Year == Date.Year && displayingMonth.Month == Date.Month))
+            if (displayingMonth.Year == Date.Year && displayingMonth.Month == Date.Month)
             {
                 for (int i = 0; i < 7; i++)
                 {
@@ -290,12 +290,11 @@ namespace PelviTro.Controls
                         {
                             var frame = view as CommandFrame;
                             var lbl = frame.Content as Label;
-                            string _work = lbl.Text;
-                            if (!String.IsNullOrEmpty(_work))
+                            if (!String.IsNullOrEmpty(lbl.Text))
                             {
                                 // Only cells filled by AddDayToCalendar have text, so empty cells
                                 // are skipped before parsing.
-                                int day = int.Parse(_work);
+                                int day = int.Parse(lbl.Text);
 
 
                                 if (Date.Day == day)
@@ -349,20 +348,18 @@ namespace PelviTro.Controls
             int year = displayingMonth.Year;
             int month = displayingMonth.Month;
             DateTime firstDayOfMonth = new DateTime(year, month, 1);
-            DayOfWeek dt = firstDayOfMonth.DayOfWeek;
             // DayOfWeek counts Sunday as 0, but the grid starts on Monday. Subtracting 1 and
             // wrapping -1 to 6 gives the column. For example, Wednesday (3) maps to column 2 and
             // Sunday (0) maps to column 6.
-            int weekDayNumeric = (int)dt;
-            int column = weekDayNumeric - 1;
+            int column = (int)firstDayOfMonth.DayOfWeek - 1;
             if (column < 0)
                 column = 6;
             int row = 2;
             // Cleared here so that AddDayToCalendar sets it again only if Date falls in this
             // month.
             selectedDayFrame = null;
-            var labels = grid.Children.Where(c => c is CommandFrame).ToList();
-            foreach (var child in labels)
+            var dayFrames = grid.Children.Where(c => c is CommandFrame).ToList();
+            foreach (var child in dayFrames)
             {
                 var frame = child as CommandFrame;
                 frame.IsClickable = false;
@@ -397,8 +394,7 @@ namespace PelviTro.Controls
                 var label = frame.Content as Label;
 
                 label.Text = number;
-                string _work = label.Text;
-                int day = int.Parse(_work);
+                int day = int.Parse(label.Text);
 
                 // The day is re-read from the label to build the cell's date at midnight of the
                 // displayed month.
@@ -451,14 +447,12 @@ namespace PelviTro.Controls
         /// </summary>
         bool DateIsBusy(DateTime currentDate)
         {
-            var busy = BusyDates.Contains(currentDate) || (currentDate.DayOfWeek.Equals(DayOfWeek.Sunday) && SundaysBlocked);
-            return busy;
+            return BusyDates.Contains(currentDate) || (currentDate.DayOfWeek.Equals(DayOfWeek.Sunday) && SundaysBlocked);
         }
 
         bool DateIsHoliday(DateTime currentDate)
         {
-            var busy = HolidayDates.Contains(currentDate) || (currentDate.DayOfWeek.Equals(DayOfWeek.Sunday) && SundaysBlocked);
-            return busy;
+            return HolidayDates.Contains(currentDate) || (currentDate.DayOfWeek.Equals(DayOfWeek.Sunday) && SundaysBlocked);
         }
 
         /// <summary>
@@ -477,14 +471,13 @@ namespace PelviTro.Controls
                     return;
 
                 var label = contentFrame.Content as Label;
-                string _work = label.Text;
                 // Unfilled cells are unclickable, so their empty text should not reach this parse.
                 // Any exception is swallowed below and IsBusy is still reset.
-                int day = int.Parse(_work);
-                DateTime tempDate = new DateTime(displayingMonth.Year, displayingMonth.Month, day);
+                int day = int.Parse(label.Text);
+                DateTime tappedDate = new DateTime(displayingMonth.Year, displayingMonth.Month, day);
                 // A refused day only shakes and flashes when animations are enabled. Either way,
                 // Date is left unchanged.
-                if (DateIsBusy(tempDate) || DateIsHoliday(tempDate) || tempDate < MinDate || tempDate > MaxDate)
+                if (DateIsBusy(tappedDate) || DateIsHoliday(tappedDate) || tappedDate < MinDate || tappedDate > MaxDate)
                 {
                     if (AnimationsEnabled)
                         await Task.WhenAll(
@@ -496,7 +489,7 @@ namespace PelviTro.Controls
 
                 // Setting Date triggers OnDateChanged, which redraws the highlight and the
                 // heading. It also writes back through the default two-way binding.
-                Date = tempDate;
+                Date = tappedDate;
             }
             catch (Exception)
             {

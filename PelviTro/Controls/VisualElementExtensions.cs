@@ -44,30 +44,28 @@ namespace PelviTro.Controls
             uint timeout = length / 6;
             // Returns to the translation it started from, not to zero, so an already shifted
             // element stays in place.
-            var tempX = self.TranslationX;
-            var tempY = self.TranslationY;
+            var startX = self.TranslationX;
+            var startY = self.TranslationY;
 
             for (int i = 1; i <= 3; i++)
             {
                 var translation = maxTranslation / i;
-                await self.TranslateTo(tempX - translation, tempY, timeout);
-                await self.TranslateTo(tempX + translation, tempY, timeout);
+                await self.TranslateTo(startX - translation, startY, timeout);
+                await self.TranslateTo(startX + translation, startY, timeout);
             }
 
-            await self.TranslateTo(tempX, tempY, timeout);
+            await self.TranslateTo(startX, startY, timeout);
         }
 
         /// <summary>
-        /// Dims opacity by 0.15 for 60 ms then restores it; oldScale is read but scale is never
-        /// animated.
+        /// Dims opacity by 0.15 for 60 ms then restores it.
         /// </summary>
         public static async Task TapAnimation(this VisualElement self)
         {
             var oldOpacity = self.Opacity;
-            var oldScale = self.Scale;
 
-            await Task.WhenAll(self.FadeTo(oldOpacity - 0.15, 60, Easing.Linear));
-            await Task.WhenAll(self.FadeTo(oldOpacity, 60, Easing.Linear));
+            await self.FadeTo(oldOpacity - 0.15, 60, Easing.Linear);
+            await self.FadeTo(oldOpacity, 60, Easing.Linear);
         }
     }
 }
