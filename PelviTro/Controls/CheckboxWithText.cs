@@ -106,7 +106,7 @@ namespace PelviTro.Controls
             base.Padding = 0;
             // A tap anywhere on the frame flips IsChecked, and the binding pushes that into the
             // inner checkbox.
-            Tapped += OnCheckboxWithEntryTapped;
+            Tapped += OnCheckboxWithTextTapped;
 
             // InputTransparent lets taps on the box itself fall through to the frame, so a single
             // tap toggles the state only once.
@@ -166,7 +166,7 @@ namespace PelviTro.Controls
         /// <summary>
         /// Flips the state on each tap, so two quick taps leave it as it was.
         /// </summary>
-        void OnCheckboxWithEntryTapped(object sender, EventArgs e)
+        void OnCheckboxWithTextTapped(object sender, EventArgs e)
         {
             IsChecked = !IsChecked;
         }

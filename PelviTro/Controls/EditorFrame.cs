@@ -75,8 +75,8 @@ namespace PelviTro.Controls
             // input.
             editorControl.SetBinding(Editor.IsEnabledProperty, nameof(IsEnabled));
 
-            editorControl.Focused += OnEntryControlFocused;
-            editorControl.Unfocused += OnEntryControlUnfocused;
+            editorControl.Focused += OnEditorControlFocused;
+            editorControl.Unfocused += OnEditorControlUnfocused;
 
             validationErrorLabel = new Label
             {
@@ -132,7 +132,7 @@ namespace PelviTro.Controls
 
         //EVENTS
 
-        private async void OnEntryControlUnfocused(object sender, FocusEventArgs e)
+        private async void OnEditorControlUnfocused(object sender, FocusEventArgs e)
         {
             // Hosts hear about the blur before the placeholder animation starts, because the await
             // below yields.
@@ -152,7 +152,7 @@ namespace PelviTro.Controls
             placeholderLabel.TextColor = PlaceholderUnfocusedColor;
         }
 
-        private async void OnEntryControlFocused(object sender, FocusEventArgs e)
+        private async void OnEditorControlFocused(object sender, FocusEventArgs e)
         {
             if (String.IsNullOrWhiteSpace(editorControl.Text))
             {
@@ -282,7 +282,7 @@ namespace PelviTro.Controls
                && !String.IsNullOrWhiteSpace((string)newValue))
             {
                 // Same rule: a focused editor has already floated the placeholder through
-                // OnEntryControlFocused.
+                // OnEditorControlFocused.
                 if (self.editorControl.IsFocused)
                     return;
 

@@ -24,7 +24,8 @@ namespace PelviTro.Controls
 
         public enum CapitalizeType
         {
-            None, CapitalizeSentence = 1, CapitalizeWord = 8, CapitalizeCharacter = 16, CapitalizeNone = 32
+            None, CapitalizeSentence = (int)KeyboardFlags.CapitalizeSentence, CapitalizeWord = (int)KeyboardFlags.CapitalizeWord,
+            CapitalizeCharacter = (int)KeyboardFlags.CapitalizeCharacter, CapitalizeNone = (int)KeyboardFlags.CapitalizeNone
         }
 
         public EntryFrame()
@@ -196,7 +197,7 @@ namespace PelviTro.Controls
 
         #endregion TextColor
 
-        #region TextFontSize
+        #region FontSize
 
         public double FontSize
         {
@@ -204,9 +205,9 @@ namespace PelviTro.Controls
             set => SetValue(FontSizeProperty, value);
         }
 
-        #endregion TextFontSize
+        #endregion FontSize
 
-        #region ValidationTextFontSize
+        #region ValidationFontSize
 
         public double ValidationFontSize
         {
@@ -214,7 +215,7 @@ namespace PelviTro.Controls
             set => SetValue(ValidationFontSizeProperty, value);
         }
 
-        #endregion ValidationTextFontSize
+        #endregion ValidationFontSize
 
         #region PlaceholderUnfocusedColor
 
@@ -331,7 +332,7 @@ namespace PelviTro.Controls
             propertyName: nameof(FontSize),
             returnType: typeof(double),
             declaringType: typeof(EntryFrame),
-            defaultValue: (double)14,
+            defaultValue: 14.0,
             defaultBindingMode: BindingMode.OneWay,
             validateValue: null,
             propertyChanged: null);
@@ -376,7 +377,7 @@ namespace PelviTro.Controls
                     propertyName: nameof(ValidationFontSize),
                     returnType: typeof(double),
                     declaringType: typeof(EntryFrame),
-                    defaultValue: (double)12,
+                    defaultValue: 12.0,
                     defaultBindingMode: BindingMode.OneWay,
                     validateValue: null,
                     propertyChanged: null);
@@ -458,7 +459,7 @@ namespace PelviTro.Controls
                     propertyName: nameof(PlaceholderMinFontSize),
                     returnType: typeof(double),
                     declaringType: typeof(EntryFrame),
-                    defaultValue: (double)11,
+                    defaultValue: 11.0,
                     defaultBindingMode: BindingMode.OneWay,
                     validateValue: null,
                     propertyChanged: null);
@@ -467,7 +468,7 @@ namespace PelviTro.Controls
             propertyName: nameof(PlaceholderMaxFontSize),
             returnType: typeof(double),
             declaringType: typeof(EntryFrame),
-            defaultValue: (double)14,
+            defaultValue: 14.0,
             defaultBindingMode: BindingMode.OneWay,
             validateValue: null,
             propertyChanged: null);
@@ -497,9 +498,9 @@ namespace PelviTro.Controls
             }
         }
 
-        #endregion Controls/Properties
+        #endregion Properties
 
-        #region Data Validation
+        #region Keyboard
 
         /// <summary>
         /// Builds a fresh Keyboard from these flags and overwrites whatever Keyboard or
@@ -565,7 +566,7 @@ namespace PelviTro.Controls
             }
         }
 
-        #endregion Data Validation
+        #endregion Keyboard
 
         /// <summary>
         /// Each call adds another mask behaviour to the inner entry; earlier masks are not removed.

@@ -118,8 +118,8 @@ namespace PelviTro.Controls
                 // to CurrentValue, and SetNumber returns early so the stale text stays in the
                 // field.
                 if (string.IsNullOrWhiteSpace(text)) text = "0";
-                var valid = int.TryParse(text, out var parsedText);
-                SetNumber(valid ? parsedText : CurrentValue);
+                var valid = int.TryParse(text, out var parsedValue);
+                SetNumber(valid ? parsedValue : CurrentValue);
             };
             grid.Children.Add(minusButton, 0, 0);
             // Each icon sits over its button in the same cell and is InputTransparent so taps

@@ -37,19 +37,19 @@ namespace PelviTro.Controls
             Content = grid;
         }
 
-        void MinuteChanged(int v)
+        void MinuteChanged(int step)
         {
             if (MinutesBlocked) return;
             // One press moves by MinutesInterval, e.g. interval 15 turns a step of -1 into -15
             // minutes.
-            v *= MinutesInterval;
+            step *= MinutesInterval;
             var time = new TimeSpan();
             // Only the minute part is checked, so a step can cross into the next or previous hour;
             // the branches below keep the hour unchanged.
-            var newMinute = Time.Minutes + v;
+            var newMinute = Time.Minutes + step;
             if (newMinute >= 0 && newMinute <= 59)
             {
-                time = Time.Add(TimeSpan.FromMinutes(v));
+                time = Time.Add(TimeSpan.FromMinutes(step));
             }
             // время ушло в -
             else if (newMinute < 0)
@@ -62,7 +62,7 @@ namespace PelviTro.Controls
             {
                 // Going past 59 adds the step then takes one hour off, e.g. 10:50 + 15 gives
                 // 11:05, then 10:05.
-                time = Time.Add(TimeSpan.FromMinutes(v));
+                time = Time.Add(TimeSpan.FromMinutes(step));
                 time = time.Add(TimeSpan.FromHours(-1));
             }
             // The clamp runs after the wrap, so the stored Time never leaves [MinimumTime,
@@ -80,12 +80,12 @@ namespace PelviTro.Controls
             Time = time;
         }
 
-        void HourChange(int v)
+        void HourChange(int step)
         {
             if (HoursBlocked) return;
             // Hours are not wrapped: 23:00 + 1 gives 1.00:00, which then exceeds the default
             // maximum and is clamped.
-            var time = Time.Add(TimeSpan.FromHours(v));
+            var time = Time.Add(TimeSpan.FromHours(step));
             if (time < MinimumTime)
             {
                 hoursLabel.ColorTo((Color)PelviTro.App.Current.Resources["ErrorBackgroundColor"], Color.Transparent, c => hoursLabel.BackgroundColor = c, 250);
@@ -105,7 +105,7 @@ namespace PelviTro.Controls
         /// </summary>
         static void OnTimeChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var timePicker = ((TimePickerFrame)bindable);
+            var timePicker = (TimePickerFrame)bindable;
             var time = (TimeSpan)newValue;
             if (time.Hours < 10)
                 timePicker.hoursLabel.Text = $"0{ time.Hours}";
