@@ -241,7 +241,7 @@ namespace VirtualWaiter.ViewModels
             {
                 await App.Current.MainPage.Navigation.PushAsync(new AddAddressPage());
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
@@ -283,7 +283,7 @@ namespace VirtualWaiter.ViewModels
                 await Task.WhenAll(ReloadAddresses(), LoadUserData(), LoadDeliveryMethods(), LoadPaymentMethods());
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
@@ -551,7 +551,7 @@ namespace VirtualWaiter.ViewModels
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
@@ -660,7 +660,7 @@ namespace VirtualWaiter.ViewModels
 
 
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
 			}
@@ -854,7 +854,7 @@ namespace VirtualWaiter.ViewModels
 
 				
 			}
-			catch (System.Exception ex)
+			catch (System.Exception)
 			{
 				await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
 			}

@@ -157,7 +157,7 @@ namespace VirtualWaiter.ViewModels
                     await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -213,7 +213,7 @@ namespace VirtualWaiter.ViewModels
                     double.TryParse(Latitude, NumberStyles.Any, CultureInfo.InvariantCulture, out lat);
                     double.TryParse(Longitude, NumberStyles.Any, CultureInfo.InvariantCulture, out lng);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
 
@@ -224,7 +224,7 @@ namespace VirtualWaiter.ViewModels
                     label = Header
                 };
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

@@ -72,13 +72,13 @@ namespace VirtualWaiter.ViewModels
                         {
                             Application.Current.Resources[r.Key] = r.Value;
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                         }
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

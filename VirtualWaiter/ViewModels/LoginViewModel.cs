@@ -146,13 +146,13 @@ namespace VirtualWaiter.ViewModels
                         {
                             Application.Current.Resources[r.Key] = r.Value;
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                         }
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -204,7 +204,7 @@ namespace VirtualWaiter.ViewModels
                     ErrorIsVisible = true;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -254,7 +254,7 @@ namespace VirtualWaiter.ViewModels
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -327,7 +327,7 @@ namespace VirtualWaiter.ViewModels
                     await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

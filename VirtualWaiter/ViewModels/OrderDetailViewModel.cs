@@ -271,7 +271,7 @@ namespace VirtualWaiter.ViewModels
                     PointsVisible = true;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -405,14 +405,14 @@ namespace VirtualWaiter.ViewModels
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
 
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(
                  GetResource("error"),
@@ -446,7 +446,7 @@ namespace VirtualWaiter.ViewModels
                 (popup as EmailSelectPopup).Confirmed += OnPopupConfirmed;
                 await PopupNavigation.Instance.PushAsync(popup, true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -493,7 +493,7 @@ namespace VirtualWaiter.ViewModels
                        GetResource("ok"));
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(
                   GetResource("error"),

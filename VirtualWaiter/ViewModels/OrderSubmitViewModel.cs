@@ -341,7 +341,7 @@ namespace VirtualWaiter.ViewModels
                     SummaryPrice = summaryValue.ToString();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(
                  GetResource("error"),
@@ -420,7 +420,7 @@ namespace VirtualWaiter.ViewModels
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(
                   GetResource("error"),
