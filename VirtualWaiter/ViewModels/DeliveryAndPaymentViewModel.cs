@@ -201,7 +201,7 @@ namespace VirtualWaiter.ViewModels
         }
         public ICommand CreateAndSendBillCommand { get; protected set; }
         public ICommand ScanCodeCommand { get; protected set; }
-        public ICommand GoToUserAddressessPageCommand { get; protected set; }
+        public ICommand GoToAddAddressPageCommand { get; protected set; }
 
         private bool isFirstLoad = true;
 		public bool IsFirstLoad
@@ -218,7 +218,7 @@ namespace VirtualWaiter.ViewModels
         {
             CreateAndSendBillCommand = new Command((p) => ExecuteCreateAndSendBillCommand(p));
             ScanCodeCommand = new Command((p) => ExecuteScanCodeCommand(p));
-            GoToUserAddressessPageCommand = new Command((p) => ExecuteGoToUserAddressessPageCommand(p));
+            GoToAddAddressPageCommand = new Command((p) => ExecuteGoToAddAddressPageCommand(p));
         }
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace VirtualWaiter.ViewModels
 
 
 
-		private async void ExecuteGoToUserAddressessPageCommand(object p)
+		private async void ExecuteGoToAddAddressPageCommand(object p)
         {
             if (IsBusy)
                 return;
