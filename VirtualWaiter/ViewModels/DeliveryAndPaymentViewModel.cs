@@ -430,11 +430,11 @@ namespace VirtualWaiter.ViewModels
             }
             // If DeliveryTimeMargin is null, the margin is treated as zero. If it is present but
             // cannot be parsed, no timed slots are added and only "asap" remains.
-            var delivery_time_margin_d = TimeSpan.TryParse(openHours.Data.DeliveryTimeMargin, System.Globalization.CultureInfo.InvariantCulture, out var deliveryTimeMargin);
+            var delivery_time_margin_parsed = TimeSpan.TryParse(openHours.Data.DeliveryTimeMargin, System.Globalization.CultureInfo.InvariantCulture, out var deliveryTimeMargin);
 
             if (openHours.Data.DeliveryTimeMargin == null)
             {
-                delivery_time_margin_d = true;
+                delivery_time_margin_parsed = true;
                 deliveryTimeMargin = new TimeSpan();
             }
 
@@ -445,7 +445,7 @@ namespace VirtualWaiter.ViewModels
             var start_of_day = openHours.Data.Days.FirstOrDefault().Start;
             var end_of_day = openHours.Data.Days.LastOrDefault().End;
 
-            if (delivery_time_margin_d == true && start_of_day != null && end_of_day != null)
+            if (delivery_time_margin_parsed == true && start_of_day != null && end_of_day != null)
             {
 
                 {
@@ -572,7 +572,7 @@ namespace VirtualWaiter.ViewModels
 				return;
 			IsBusy = true;
             bool needRefresh = false;
-            var tmp = new ObservableCollection<AddressModel>();
+            var loadedAddresses = new ObservableCollection<AddressModel>();
 			try
 			{
                 
@@ -582,7 +582,7 @@ namespace VirtualWaiter.ViewModels
                 {
                     foreach (var item in result.UserData.Addresses)
                     {
-                        tmp.Add(new AddressModel()
+                        loadedAddresses.Add(new AddressModel()
                         {
                             BuildingNumber = item.BuildingNumber,
                             City = item.City,
@@ -597,10 +597,10 @@ namespace VirtualWaiter.ViewModels
                     }
                 }
 
-                if (tmp.Count != Addresses.Count)
+                if (loadedAddresses.Count != Addresses.Count)
                 {
                     Addresses.Clear();
-                    foreach (var item in tmp)
+                    foreach (var item in loadedAddresses)
                     {
                         Addresses.Add(item);
                     }
@@ -622,14 +622,14 @@ namespace VirtualWaiter.ViewModels
                         if (needRefresh)
                             break;
                         // string.Equals, so a field left empty (null) compares without throwing.
-                        if (!(string.Equals(Addresses[i].BuildingNumber, tmp[i].BuildingNumber) &&
-                              string.Equals(Addresses[i].City, tmp[i].City) &&
-                              string.Equals(Addresses[i].Street, tmp[i].Street) &&
-                              string.Equals(Addresses[i].PostCode, tmp[i].PostCode) &&
-                              string.Equals(Addresses[i].Name, tmp[i].Name) &&
-                              string.Equals(Addresses[i].Surname, tmp[i].Surname) &&
-                              string.Equals(Addresses[i].PhoneNumber, tmp[i].PhoneNumber) &&
-                              string.Equals(Addresses[i].LabelText, tmp[i].LabelText)))
+                        if (!(string.Equals(Addresses[i].BuildingNumber, loadedAddresses[i].BuildingNumber) &&
+                              string.Equals(Addresses[i].City, loadedAddresses[i].City) &&
+                              string.Equals(Addresses[i].Street, loadedAddresses[i].Street) &&
+                              string.Equals(Addresses[i].PostCode, loadedAddresses[i].PostCode) &&
+                              string.Equals(Addresses[i].Name, loadedAddresses[i].Name) &&
+                              string.Equals(Addresses[i].Surname, loadedAddresses[i].Surname) &&
+                              string.Equals(Addresses[i].PhoneNumber, loadedAddresses[i].PhoneNumber) &&
+                              string.Equals(Addresses[i].LabelText, loadedAddresses[i].LabelText)))
                         {
                             needRefresh = true;
                             break;
@@ -638,7 +638,7 @@ namespace VirtualWaiter.ViewModels
                     if (needRefresh)
                     {
                         Addresses.Clear();
-                        foreach (var item in tmp)
+                        foreach (var item in loadedAddresses)
                         {
                             Addresses.Add(item);
                         }
@@ -754,7 +754,7 @@ namespace VirtualWaiter.ViewModels
                     // gets the bundle's count and no additions.
                     if (string.IsNullOrEmpty(dish.BundleLabel))
                     {
-                        var temp = new Order()
+                        var order = new Order()
                         {
                             Additions = new List<Addition>(),
                             Dish = new Dish() { Id = dish.Id },
@@ -765,24 +765,24 @@ namespace VirtualWaiter.ViewModels
                         {
                             foreach (var addition in group.Items)
                             {
-                                temp.Additions.Add(new Addition() { Id = addition.Id, Type = addition.Type });
+                                order.Additions.Add(new Addition() { Id = addition.Id, Type = addition.Type });
                             }
 
                         }
-                        orders.Add(temp);
+                        orders.Add(order);
                     }
                     else
                     {
 						foreach (var item in dish.BundleIds)
 						{
-                            var temp = new Order()
+                            var order = new Order()
                             {
                                 Additions = new List<Addition>(),
                                 Dish = new Dish() { Id = item },
                                 Quantity = dish.Count
                             };
 
-                            orders.Add(temp);
+                            orders.Add(order);
 
                         }
                     }
@@ -836,7 +836,7 @@ namespace VirtualWaiter.ViewModels
                     result.Data.Email = Email;
 
 					//podsumowanie zamowienia 
-                    await (Xamarin.Forms.Shell.Current as AppShell).Navigation.PushAsync(new OrderSubmitPage(result.Data), true);
+                    await Xamarin.Forms.Shell.Current.Navigation.PushAsync(new OrderSubmitPage(result.Data), true);
                 }
                 else
 				{
