@@ -111,14 +111,14 @@ namespace VirtualWaiter.ViewModels
         /// <summary>
         /// One message shown under every field; empty when the form is valid.
         /// </summary>
-        private string emailValidation;
-        public string EmailValidation
+        private string validationMessage;
+        public string ValidationMessage
         {
-            get => this.emailValidation;
+            get => this.validationMessage;
             set
             {
-                this.emailValidation = value;
-                OnPropertyChanged("EmailValidation");
+                this.validationMessage = value;
+                OnPropertyChanged("ValidationMessage");
             }
         }
 
@@ -137,9 +137,9 @@ namespace VirtualWaiter.ViewModels
             IsBusy = true;
             try
             {
-                EmailValidation = string.IsNullOrWhiteSpace(Name) || string.IsNullOrWhiteSpace(City)
+                ValidationMessage = string.IsNullOrWhiteSpace(Name) || string.IsNullOrWhiteSpace(City)
                     || string.IsNullOrWhiteSpace(PostCode) || string.IsNullOrWhiteSpace(BuildingNumber) ? GetResource("required") : string.Empty;
-                if (!string.IsNullOrEmpty(EmailValidation))
+                if (!string.IsNullOrEmpty(ValidationMessage))
                     return;
 
                 var request = new PostAddressesRequest
