@@ -178,22 +178,22 @@ namespace VirtualWaiter.ViewModels
             try
             {
                 var settings = (await HttpConnection.GetSettingsAsync("restauracja")).Data;
-                var str = settings.FirstOrDefault(x => x.Key == "restauracja");
-                if (str == null)
+                var restaurantSettings = settings.FirstOrDefault(x => x.Key == "restauracja");
+                if (restaurantSettings == null)
                 {
                     return;
                 }
 
                 ImageSource = App.SelectedRestaurantImage;
-                Header = str.Dictionary.GetValueOrDefault("naglowek", "");
-                OpeningHours = str.Dictionary.GetValueOrDefault("godziny_otwarcia", "");
-                DeliveryCost = str.Dictionary.GetValueOrDefault("koszt_dostawy", "");
-                LegalInformation = str.Dictionary.GetValueOrDefault("informacje_prawne", "");
-                Latitude = str.Dictionary.GetValueOrDefault("lokalizacja_lat", "");
-                Longitude = str.Dictionary.GetValueOrDefault("lokalizacja_lng", "");
+                Header = restaurantSettings.Dictionary.GetValueOrDefault("naglowek", "");
+                OpeningHours = restaurantSettings.Dictionary.GetValueOrDefault("godziny_otwarcia", "");
+                DeliveryCost = restaurantSettings.Dictionary.GetValueOrDefault("koszt_dostawy", "");
+                LegalInformation = restaurantSettings.Dictionary.GetValueOrDefault("informacje_prawne", "");
+                Latitude = restaurantSettings.Dictionary.GetValueOrDefault("lokalizacja_lat", "");
+                Longitude = restaurantSettings.Dictionary.GetValueOrDefault("lokalizacja_lng", "");
              
 
-                var kontakt = Regex.Replace(str.Dictionary.GetValueOrDefault("kontakt", ""), @"\r\n", " ");
+                var kontakt = Regex.Replace(restaurantSettings.Dictionary.GetValueOrDefault("kontakt", ""), @"\r\n", " ");
                 var telephoneNumbers = Regex.Matches(kontakt, @"(\(?(\+|00)?48\)?)?[ -]?\d{3}[ -]?\d{3}[ -]?\d{3}").Cast<Match>().Select(m => m.Groups[0].Value).ToList();
                 PhoneNumbers = new System.Collections.ObjectModel.ObservableCollection<string>();
                 foreach (var tele in telephoneNumbers)
@@ -201,10 +201,10 @@ namespace VirtualWaiter.ViewModels
 
                 var emails = Regex.Matches(kontakt, @"[A-Za-z0-9_\-\+\.]+@[A-Za-z0-9\-]+\.([A-Za-z]{2,3})(?:\.[a-z]{2})?").Cast<Match>().Select(m => m.Groups[0].Value).ToList();
                 Emails = new System.Collections.ObjectModel.ObservableCollection<string>();
-                foreach (var tele in emails)
-                    Emails.Add(tele);
+                foreach (var email in emails)
+                    Emails.Add(email);
 
-                Contact = str.Dictionary.GetValueOrDefault("kontakt", "");
+                Contact = restaurantSettings.Dictionary.GetValueOrDefault("kontakt", "");
 
                 double lat = 0;
                 double lng = 0;
