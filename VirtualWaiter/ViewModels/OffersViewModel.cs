@@ -115,16 +115,16 @@ namespace VirtualWaiter.ViewModels
             if (item.Tags.Value.Dictionary != null)
             {
                 // Set after the first tag so later tags get a ", " before them, e.g. "a, b".
-                bool first = false;
-                foreach (var x in item.Tags.Value.Dictionary)
+                bool afterFirst = false;
+                foreach (var tag in item.Tags.Value.Dictionary)
                 {
-                    if (first)
+                    if (afterFirst)
                     {
                         tags.Append(", ");
                     }
 
-                    tags.Append(x.Value);
-                    first = true;
+                    tags.Append(tag.Value);
+                    afterFirst = true;
                 }
             }
 
@@ -246,7 +246,7 @@ namespace VirtualWaiter.ViewModels
                 var additionGroup = new List<AdditionGroupModel>();
 
                 bool checkOne = false;
-                bool isDishForDelivery = false;
+                bool hasNonDeliveryDish = false;
 
                 foreach (var bundle in promotion.Bundle)
                 {
@@ -258,7 +258,7 @@ namespace VirtualWaiter.ViewModels
                     if (!bundle.Dish.Delivery && Preferences.Get("OnlyWithDelivery", 0) == 1)
                     {
 
-                        isDishForDelivery = true;
+                        hasNonDeliveryDish = true;
                         break;
                     }
 
@@ -345,25 +345,25 @@ namespace VirtualWaiter.ViewModels
 
 
                 // Stays 0 if the value type is neither percentage nor amount.
-                decimal newPricePerPiece = 0.0m;
+                decimal priceBeforeDiscount = 0.0m;
 
-                var P = 100.0m - promotion.Value;
+                var remainingPercent = 100.0m - promotion.Value;
 
                 if (promotion.TypeValue == (long)PromotionValueType.PERCENTAGE)
                 {
                     // Works the bundle price back to the price before the percentage discount:
                     // bundle 80 at 20% gives 100 × 80 / 80 = 100. A value of 100 makes the divisor
                     // zero, and that exception drops the bundle.
-                    newPricePerPiece = 100.0m * promotion.BundlePrice.Value / P;
+                    priceBeforeDiscount = 100.0m * promotion.BundlePrice.Value / remainingPercent;
                 }
                 else if (promotion.TypeValue == (long)PromotionValueType.AMOUNT)
                 {
                     // Amount discount: bundle 80 with 15 off gives a pre-discount price of 95.
-                    newPricePerPiece = promotion.BundlePrice.Value + promotion.Value; ;
+                    priceBeforeDiscount = promotion.BundlePrice.Value + promotion.Value;
                 }
 
 
-                if (!isDishForDelivery)
+                if (!hasNonDeliveryDish)
                 {
 
                     Items.Add(new DishModel
@@ -375,7 +375,7 @@ namespace VirtualWaiter.ViewModels
                         ImageSource = image,
                         TagsLabel = string.Empty,
                         Price = promotion.BundlePrice.Value,
-                        OldPrice = newPricePerPiece,
+                        OldPrice = priceBeforeDiscount,
                         ActivePromotion = true,
                         AdditionsGroup = additionGroup,
                         BundleIds = bundleIds,
