@@ -316,7 +316,7 @@ namespace VirtualWaiter.ViewModels
                         }
 
                         sb.Clear();
-                        string akuzatyw = ", ";
+                        string separator = ", ";
                         decimal additionsPrice = 0;
                         if (d.Additions != null && d.Additions.Count > 0)
                         {
@@ -326,7 +326,7 @@ namespace VirtualWaiter.ViewModels
                                 // A null add-on name or a null add-on price throws here and lands
                                 // in the outer catch.
                                 sb.Append(add.Name.ToLower());
-                                sb.Append(akuzatyw);
+                                sb.Append(separator);
                                 additionsPrice += add.Price.Value;
                             }
                             // Drops the trailing ", " after the last add-on. This only runs when
@@ -400,8 +400,8 @@ namespace VirtualWaiter.ViewModels
                             decimal pts = decimal.Parse(Points);
                             pts = pts / 100;
                             pts = Math.Round(pts, 2);
-                            decimal spW = decimal.Parse(SummaryPrice);
-                            SummaryPrice = (spW - pts).ToString();
+                            decimal summary = decimal.Parse(SummaryPrice);
+                            SummaryPrice = (summary - pts).ToString();
                         }
                     }
                 }
@@ -442,8 +442,8 @@ namespace VirtualWaiter.ViewModels
 
             try
             {
-                PopupPage popup = new EmailSelectPopup() { BillId = Id };
-                (popup as EmailSelectPopup).Confirmed += OnPopupConfirmed;
+                EmailSelectPopup popup = new EmailSelectPopup() { BillId = Id };
+                popup.Confirmed += OnPopupConfirmed;
                 await PopupNavigation.Instance.PushAsync(popup, true);
             }
             catch (Exception)
@@ -468,13 +468,13 @@ namespace VirtualWaiter.ViewModels
             {
                 EmailSelectPopup esp = (EmailSelectPopup)sender;
 
-                BillId b = new BillId { Id = esp.BillId };
+                BillId bill = new BillId { Id = esp.BillId };
 
                 // No Typ is set here. The provider name passed to BlikPage comes only from
                 // PaidType.
                 PostPaymentRequest ppr = new PostPaymentRequest
                 {
-                    Bill = b,
+                    Bill = bill,
                     Email = esp.Email,
                 };
                 PostPaymentResponse postPaymentResponse = await BaseViewModel.HttpConnection.PostCreatePaymentAsync(ppr);
