@@ -280,7 +280,7 @@ namespace VirtualWaiter.ViewModels
                                 throw new Exception();
                             }
                             sb.Clear();
-                            string akuzatyw = ", ";
+                            string separator = ", ";
                             decimal additionsPrice = 0;
                             if (o.Additions != null && o.Additions.Count > 0)
                             {
@@ -288,7 +288,7 @@ namespace VirtualWaiter.ViewModels
                                 foreach (var add in o.Additions)
                                 {
                                     sb.Append(add.Name.ToLower());
-                                    sb.Append(akuzatyw);
+                                    sb.Append(separator);
                                     additionsPrice += add.Price.Value;
                                 }
                                 // Drops the trailing ", " after the last add-on. This runs only
@@ -462,11 +462,11 @@ namespace VirtualWaiter.ViewModels
 
         private async Task CreateAndSendPayment(long id, string email, String type)
         {
-            BillId b = new BillId { Id = id };
+            BillId bill = new BillId { Id = id };
 
             PostPaymentRequest ppr = new PostPaymentRequest
             {
-                Bill = b,
+                Bill = bill,
                 Email = email,
                 Typ = type
 
