@@ -48,8 +48,8 @@ namespace VirtualWaiter.ViewModels
 
             try
             {
-                var obj = p as LanguageModel;
-                var lang = obj.ShortName;
+                var language = p as LanguageModel;
+                var lang = language.ShortName;
 
                 var item = Items.SingleOrDefault(x => x.ShortName == lang);
                 if (item != null)
