@@ -48,8 +48,8 @@ namespace VirtualWaiter.ViewModels
 
             try
             {
-                var obj = p as LanguageModel;
-                var lang = obj.ShortName;
+                var language = p as LanguageModel;
+                var lang = language.ShortName;
 
                 var item = Items.SingleOrDefault(x => x.ShortName == lang);
                 if (item != null)
@@ -72,13 +72,13 @@ namespace VirtualWaiter.ViewModels
                         {
                             Application.Current.Resources[r.Key] = r.Value;
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                         }
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
