@@ -12,7 +12,7 @@ namespace VirtualWaiter
         /// logo column and the remaining width. All bindings resolve against the header's
         /// BindingContext.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadFlyoutHeader()
         {
             var header = new Grid
             {

@@ -5,7 +5,7 @@ using FFImageLoading.Forms;
 
 namespace VirtualWaiter {
     public partial class AppShell : Shell {
-        private sealed partial class f {
+        private sealed partial class FlyoutItemTemplate {
             internal object[] parentValues;
 
             /// <summary>

@@ -71,8 +71,8 @@ namespace VirtualWaiter
             FlyoutBackgroundColor = (Color)Application.Current.Resources["StaticPrimaryColor"];
             Title = "VirtualWaiter";
             BindingContext = viewModel;
-            FlyoutHeaderTemplate = new DataTemplate(LoadDataTemplate);
-            ItemTemplate = new DataTemplate(new f { parentValues = new object[] { this } }.LoadDataTemplate);
+            FlyoutHeaderTemplate = new DataTemplate(LoadFlyoutHeader);
+            ItemTemplate = new DataTemplate(new FlyoutItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
             var restaurantItem = new MyFlyoutItem { Icon = "map_marker.svg", Route = "restaurantList" };
             restaurantItem.SetDynamicResource(BaseShellItem.TitleProperty, "restaurantChoose");
