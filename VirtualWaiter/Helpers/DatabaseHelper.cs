@@ -125,9 +125,9 @@ namespace VirtualWaiter.Helpers
         {
             var configurationsPricesSum = 0.0M;
             var additions = new List<long>();
-            var bundles = new List<long>();
+            var configurations = new List<long>();
             const string separator = ", ";
-            var sbBundles = new StringBuilder();
+            var sbIds = new StringBuilder();
             var sbAdditions = new StringBuilder();
             foreach (var item in dish.DishConfigurations)
             {
@@ -137,7 +137,7 @@ namespace VirtualWaiter.Helpers
                     {
                         sbAdditions.Append(configurationItem.Name.ToLower());
                         sbAdditions.Append(separator);
-                        bundles.Add(configurationItem.Id);
+                        configurations.Add(configurationItem.Id);
                         configurationsPricesSum += configurationItem.Price;
                     }
                 }
@@ -145,15 +145,15 @@ namespace VirtualWaiter.Helpers
 
             // Ids are sorted so the same selection always yields the same key, e.g. picks 9 then 2
             // give "2;9;", which keeps FindDish matching regardless of click order.
-            var tempBundles = bundles.OrderBy(q => q).ToList();
-            foreach (var item in tempBundles)
+            var sortedConfigurations = configurations.OrderBy(q => q).ToList();
+            foreach (var item in sortedConfigurations)
             {
-                sbBundles.Append(item);
-                sbBundles.Append(';');
+                sbIds.Append(item);
+                sbIds.Append(';');
             }
-            configurationIds = sbBundles.ToString();
+            configurationIds = sbIds.ToString();
             // The builder is reused for addition ids, so it has to be emptied here.
-            sbBundles.Clear();
+            sbIds.Clear();
 
             foreach (var additionItem in dish.AdditionsGroup)
             {
@@ -170,14 +170,14 @@ namespace VirtualWaiter.Helpers
                 }
             }
 
-            var tempAdditions = additions.OrderBy(q => q).ToList();
-            foreach (var item in tempAdditions)
+            var sortedAdditions = additions.OrderBy(q => q).ToList();
+            foreach (var item in sortedAdditions)
             {
-                sbBundles.Append(item);
-                sbBundles.Append(';');
+                sbIds.Append(item);
+                sbIds.Append(';');
             }
 
-            additionsIds = sbBundles.ToString();
+            additionsIds = sbIds.ToString();
             // Example: base 10.00 with options 1.50 and 0.50 gives 12.00 per unit.
             priceWithAdditions = priceWithAdditions + configurationsPricesSum;
 
@@ -213,7 +213,7 @@ namespace VirtualWaiter.Helpers
                         // The trailing ';' leaves an empty last piece, which is skipped here.
                         if (!string.IsNullOrWhiteSpace(id))
                         {
-                            additions.Add(new AdditionModel() { Id = long.Parse(id), Type = 0 });
+                            additions.Add(new AdditionModel() { Id = long.Parse(id), Type = (int)AdditionGroupType.Configuration });
                         }
                     }
                 }
@@ -225,7 +225,7 @@ namespace VirtualWaiter.Helpers
                     {
                         if (!string.IsNullOrWhiteSpace(id))
                         {
-                            additions.Add(new AdditionModel() { Id = long.Parse(id), Type = 1 });
+                            additions.Add(new AdditionModel() { Id = long.Parse(id), Type = (int)AdditionGroupType.Selection });
                         }
                     }
                 }
@@ -341,8 +341,7 @@ namespace VirtualWaiter.Helpers
         public static List<Address> GetAllUserAddresses()
         {
             var currentUsser = GetCurrentUser();
-            var result = sqliteConnection.Table<Address>().Where(x => x.UserId == currentUsser.UserId).ToList();
-            return result;
+            return sqliteConnection.Table<Address>().Where(x => x.UserId == currentUsser.UserId).ToList();
         }
 
         public static void DeleteAllUserAddresses()
