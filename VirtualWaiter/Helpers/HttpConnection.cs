@@ -79,8 +79,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + $"/api/dishes?custom_locale={GetLanguage()}&noLimit=true&withAdditions=1&withPromotions=1&delivery={onlyWithDelivery}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetDishesResponse.FromJson(result);
+            return GetDishesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetDishesResponse> GetAllDishesAsync(int onlyWithDelivery)
@@ -88,8 +87,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + $"/api/dishes?custom_locale={GetLanguage()}&noLimit=true&&withAdditions=1&withPromotions=1&delivery={onlyWithDelivery}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetDishesResponse.FromJson(result);
+            return GetDishesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetDishesResponse> GetDishesAsync(long categoryId, int onlyWithDelivery)
@@ -99,8 +97,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + $"/api/dishes?custom_locale={GetLanguage()}&noLimit=true&category[]={categoryId}&withAdditions=1&withPromotions=1&delivery={onlyWithDelivery}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetDishesResponse.FromJson(result);
+            return GetDishesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
         
         public async Task<GetDishesResponse> GetDishesOnPromotionAsync(int onlyWithDelivery)
@@ -109,8 +106,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + $"/api/dishes?custom_locale={GetLanguage()}&noLimit=true&withAdditions=1&withPromotions=1&onlyWithPromotions=1&delivery={onlyWithDelivery}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetDishesResponse.FromJson(result);
+            return GetDishesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetFoodCategoriesResponse> GetFoodCategoriesAsync(int onlyWithDelivery)
@@ -118,8 +114,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + $"/api/food-categories?custom_locale={GetLanguage()}&visibility=1&delivery={onlyWithDelivery}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetFoodCategoriesResponse.FromJson(result);
+            return GetFoodCategoriesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>
@@ -130,8 +125,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = MainApiUrl + $"/api/localization/locales/get";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetLanguagesListResposne.FromJson(result);
+            return GetLanguagesListResposne.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetPromotionsResponse> GetBundlePromotionsAsync()
@@ -140,8 +134,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + "/api/promotions?type=3";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetPromotionsResponse.FromJson(result);
+            return GetPromotionsResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>
@@ -152,8 +145,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + "/api/settings?key=" + key + "&custom_locale=" + GetLanguage();
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetSettingsResponse.FromJson(result);
+            return GetSettingsResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
         /// <summary>
         /// Same as GetSettingsAsync, but reads the settings of the main service instead of the
@@ -164,8 +156,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = MainApiUrl + "/api/settings?key=" + key + "&custom_locale=" + GetLanguage();
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetSettingsResponse.FromJson(result);
+            return GetSettingsResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetAdditionsResponse> GetAdditionsAsync()
@@ -173,8 +164,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + "/api/additions";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetAdditionsResponse.FromJson(result);
+            return GetAdditionsResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>
@@ -185,8 +175,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = PanelApiUrl + $"/api/bills?noLimit=1&withOrders=1&order[createdAt]=desc";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetBillCollectionResponse.FromJson(result);
+            return GetBillCollectionResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
         /// <summary>
         /// Returns at most 50 bills, from the current restaurant only.
@@ -196,21 +185,17 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + "/api/bills?itemsPerPage=50&withOrders=1&custom_locale=" + GetLanguage();
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetBillCollectionResponse.FromJson(result);
+            return GetBillCollectionResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
-        public async Task<GetRestaurantsResponse> GetRestaurantsAsync(GetRestaurantsRequest getRestaurantsRequest)
+        public async Task<GetRestaurantsResponse> GetRestaurantsAsync(GetRestaurantsRequest filter)
         {
-            var filter = getRestaurantsRequest;
-
             // The address values are URL-encoded; the coordinates come as invariant-culture text.
             // Results come sorted by distance from the given coordinates, nearest first.
             var requestUri = MainApiUrl + $"/api/restaurants?withAddress=1&visibility=1&city={WebUtility.UrlEncode(filter.City)}&lat={filter.Latitude}&lng={filter.Longitude}&postcode={WebUtility.UrlEncode(filter.PostCode)}&street={WebUtility.UrlEncode(filter.Street)}&search[delivery_address]={filter.OnlyWithDelivery}&withRatings=1&order[distance]=asc&noLimit=1";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetRestaurantsResponse.FromJson(result);
+            return GetRestaurantsResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetWorkTimesResponse> GetWorkTimesAsync(DateTime date)
@@ -219,8 +204,7 @@ namespace VirtualWaiter.Helpers
             // dashes. The time part is dropped.
             var requestUri = CurrentApiUrl + $"/api/worktimes?date={date:yyyy-MM-dd}";
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetWorkTimesResponse.FromJson(result);
+            return GetWorkTimesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<List<GetTranslationCollectionResponse>> GetTranslationCollectionAsync()
@@ -228,8 +212,7 @@ namespace VirtualWaiter.Helpers
             // Always reads from MainApiUrl, in the group mobile_translations only.
             var requestUri = MainApiUrl + $"/api/translations?group=mobile_translations&simple=1&locale=" + GetLanguage();
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetTranslationCollectionResponse.FromJson(result);
+            return GetTranslationCollectionResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>
@@ -257,17 +240,16 @@ namespace VirtualWaiter.Helpers
 
                 try
                 {
-                    var SendStr = new SmsVerificationModel
+                    var request = new SmsVerificationModel
                     {
                         AuthCode = authCode
                     };
                     // Uses Converter.Settings so the field names match what the service expects.
-                    string SendJson = JsonConvert.SerializeObject(SendStr, Converter.Settings);
-                    StringContent SendSms = new StringContent(SendJson, Encoding.UTF8, "application/json");
+                    string json = JsonConvert.SerializeObject(request, Converter.Settings);
+                    StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
 
-                    HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code/{id}", SendSms, cts.Token);
-                    var result = await response.Content.ReadAsStringAsync();
-                    return ResponseSmsVerificationModel.FromJson(result);
+                    HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code/{id}", content, cts.Token);
+                    return ResponseSmsVerificationModel.FromJson(await response.Content.ReadAsStringAsync());
                 }
                 catch (OperationCanceledException e)
                 {
@@ -297,10 +279,9 @@ namespace VirtualWaiter.Helpers
 
                 try
                 {
-                    StringContent SendSms = new StringContent("", Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code_again/{id}", SendSms, cts.Token);
-                    var result = await response.Content.ReadAsStringAsync();
-                    return ResponseSmsVerificationModel.FromJson(result);
+                    StringContent content = new StringContent("", Encoding.UTF8, "application/json");
+                    HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code_again/{id}", content, cts.Token);
+                    return ResponseSmsVerificationModel.FromJson(await response.Content.ReadAsStringAsync());
                 }
                 catch (OperationCanceledException e)
                 {
@@ -568,8 +549,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = MainApiUrl + $"/api/addresses/{idAddress}";
 
             var response = await DeleteAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return PostAddressesResponse.FromJson(result);
+            return PostAddressesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         public async Task<GetAddressesResponse> GetAdressessAsync()
@@ -577,8 +557,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = MainApiUrl + $"/api/addresses";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetAddressesResponse.FromJson(result);
+            return GetAddressesResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
 
@@ -587,8 +566,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = MainApiUrl + $"/api/users/{userId}";
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetUserInfoResponse.FromJson(result);
+            return GetUserInfoResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>
@@ -625,8 +603,7 @@ namespace VirtualWaiter.Helpers
         /// </summary>
         public async Task<BillResponse> ConfirmBillAsync(long id, int points)
         {
-            string empty = "";
-            using (StringContent content = new StringContent(empty, Encoding.UTF8, "application/json"))
+            using (StringContent content = new StringContent("", Encoding.UTF8, "application/json"))
             {
 
                 using (var cts = new CancellationTokenSource())
@@ -658,8 +635,7 @@ namespace VirtualWaiter.Helpers
             var requestUri = CurrentApiUrl + "/api/reservation/free?date=" + date + "&itemsPerPage=50&custom_locale=" + GetLanguage();
 
             var response = await GetAsync(requestUri);
-            string result = await response.Content.ReadAsStringAsync();
-            return GetReservationFreeResponse.FromJson(result);
+            return GetReservationFreeResponse.FromJson(await response.Content.ReadAsStringAsync());
         }
 
 
