@@ -90,7 +90,7 @@ namespace VirtualWaiter
                     DependencyService.Get<ISubscribe>().SubscribeToNotifications(DatabaseHelper.GetCurrentUser().UserId.ToString());
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any failure during startup ends here. The alert texts come from the resource
                 // dictionary, so they are the server translations if loading got that far, and the

@@ -251,13 +251,13 @@ namespace VirtualWaiter.Helpers
                     HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code/{id}", content, cts.Token);
                     return ResponseSmsVerificationModel.FromJson(await response.Content.ReadAsStringAsync());
                 }
-                catch (OperationCanceledException e)
+                catch (OperationCanceledException)
                 {
                     // Callers get an empty model, not an exception, on timeout. They must check
                     // its fields to tell failure from success.
                     return new ResponseSmsVerificationModel();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // Any other failure, including a network or parse error, also gives an empty
                     // model.
@@ -283,11 +283,11 @@ namespace VirtualWaiter.Helpers
                     HttpResponseMessage response = await PostAsync(MainApiUrl + $"/api/users_auth_code_again/{id}", content, cts.Token);
                     return ResponseSmsVerificationModel.FromJson(await response.Content.ReadAsStringAsync());
                 }
-                catch (OperationCanceledException e)
+                catch (OperationCanceledException)
                 {
                     return new ResponseSmsVerificationModel();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return new ResponseSmsVerificationModel();
                 }
@@ -317,11 +317,11 @@ namespace VirtualWaiter.Helpers
                         // also caught.
                         return BillResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new BillResponse();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // Catches every other exception too, so this method never throws once the
                         // request has started.
@@ -349,7 +349,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostPaymentResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostPaymentResponse();
                     }
@@ -380,7 +380,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostLoginResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostLoginResponse();
                     }
@@ -403,7 +403,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostResetPasswordResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostResetPasswordResponse();
                     }
@@ -436,7 +436,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostAuthGuestResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostAuthGuestResponse();
                     }
@@ -458,7 +458,7 @@ namespace VirtualWaiter.Helpers
                         var response = await PostAsync(CurrentApiUrl + "/api/notifications", content, cts.Token);
                         return PostNotificationResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostNotificationResponse();
                     }
@@ -482,7 +482,7 @@ namespace VirtualWaiter.Helpers
                         var response = await PostAsync(MainApiUrl + "/api/users?custom_locale=" + GetLanguage(), content, cts.Token);
                         return PostCreateUserResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return null;
                     }
@@ -506,7 +506,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostAddressesResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostAddressesResponse();
                     }
@@ -533,7 +533,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostAddressesResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return null;
                     }
@@ -588,7 +588,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostCreateUserResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return null;
                     }
@@ -616,7 +616,7 @@ namespace VirtualWaiter.Helpers
 
                         return BillResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return null;
                     }
@@ -654,7 +654,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostCreateReservationResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostCreateReservationResponse();
                     }
@@ -681,7 +681,7 @@ namespace VirtualWaiter.Helpers
 
                         return PostVoucherResponse.FromJson(await response.Content.ReadAsStringAsync());
                     }
-                    catch (OperationCanceledException e)
+                    catch (OperationCanceledException)
                     {
                         return new PostVoucherResponse();
                     }
