@@ -75,7 +75,7 @@ namespace VirtualWaiter
                 // earlier session does not carry over.
                 Preferences.Set("OnlyWithDelivery", 0);
                 Preferences.Get("Lagnguage", "PL");
-                var add = Current.Resources["add"].ToString();
+                Current.Resources["add"].ToString();
 
                 // Translations are fetched after the stored token or the guest login has set the
                 // authorization header, so this request carries whichever session was just
