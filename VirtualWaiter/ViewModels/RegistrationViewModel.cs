@@ -284,7 +284,7 @@ namespace VirtualWaiter.ViewModels
 
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -416,7 +416,7 @@ namespace VirtualWaiter.ViewModels
                 ScanText = GetResource("someoneRecommendedApp");
                 ScanStatusColor = (Color)Application.Current.Resources["PrimaryColor"];
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

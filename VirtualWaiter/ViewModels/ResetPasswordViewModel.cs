@@ -92,7 +92,7 @@ namespace VirtualWaiter.ViewModels
 
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Rethrowing from an async void method leaves the exception unobserved by any
                 // caller.

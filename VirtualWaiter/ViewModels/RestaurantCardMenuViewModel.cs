@@ -358,7 +358,7 @@ namespace VirtualWaiter.ViewModels
                     ListOfDishesForCurrentCategory = DishGroupsForCategories[currentCategoryIndex];
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
                 return;
@@ -400,7 +400,7 @@ namespace VirtualWaiter.ViewModels
                 else
                     HeaderHeight = 40;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
                 return;
@@ -795,7 +795,7 @@ namespace VirtualWaiter.ViewModels
                 CurrentCategoryIndex = 0;
                 await LoadAllDishes();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("cannotLoadData"), GetResource("ok"));
                 return;

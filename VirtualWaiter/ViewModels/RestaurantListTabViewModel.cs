@@ -275,7 +275,7 @@ namespace VirtualWaiter.ViewModels
                 if (string.IsNullOrEmpty(searchText))
                     SearchText = GetResource("findRestaurant");
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

@@ -163,7 +163,7 @@ namespace VirtualWaiter.ViewModels
                 // is closed.
                 Underline = Color.Gray;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -215,7 +215,7 @@ namespace VirtualWaiter.ViewModels
                     this.SearchText = string.IsNullOrEmpty(this.Placemark?.Thoroughfare) ? this.Placemark?.Locality : this.Placemark?.Locality + ", " + this.Placemark?.Thoroughfare;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Any failure, including a denied or unavailable location, ends silently, leaving
                 // Placemark unchanged.
@@ -320,7 +320,7 @@ namespace VirtualWaiter.ViewModels
                     this.SearchText = GetResource("findRestaurant");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -359,7 +359,7 @@ namespace VirtualWaiter.ViewModels
                     await Shell.Current.GoToAsync("//menu");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("alert"), GetResource("oops"), GetResource("ok"));
             }

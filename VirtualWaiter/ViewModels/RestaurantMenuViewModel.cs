@@ -162,7 +162,7 @@ namespace VirtualWaiter.ViewModels
                     await LoadDishesFromCategory(selectedCategory);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
             }
@@ -414,7 +414,7 @@ namespace VirtualWaiter.ViewModels
                     await LoadDishesFromCategory(firstCategory);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("cannotLoadData"), GetResource("ok"));
             }

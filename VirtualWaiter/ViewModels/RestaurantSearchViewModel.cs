@@ -165,7 +165,7 @@ namespace VirtualWaiter.ViewModels
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
                 await App.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
@@ -228,7 +228,7 @@ namespace VirtualWaiter.ViewModels
                 RecentItems.Clear();
                 ListHeader = GetResource("suggestions");
             }
-            catch(Exception ex)
+            catch(Exception)
             {
                 await App.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
