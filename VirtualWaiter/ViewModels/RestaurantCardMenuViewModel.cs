@@ -537,7 +537,7 @@ namespace VirtualWaiter.ViewModels
                                     // Type 0 groups become configurations whose positions carry a
                                     // checked state. Type 1 groups become optional additions.
                                     // Groups of any other type are not added.
-                                    if (addition.AdditionGroup.Type == 0)
+                                    if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                                     {
                                         positions.Add(new PositionModel()
                                         {
@@ -548,7 +548,7 @@ namespace VirtualWaiter.ViewModels
                                             IsChecked = isChecked
                                         });
                                     }
-                                    else if (addition.AdditionGroup.Type == 1)
+                                    else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                                     {
                                         additions.Add(new AdditionModel()
                                         {
@@ -562,7 +562,7 @@ namespace VirtualWaiter.ViewModels
                                     isChecked = false;
                                 }
 
-                                if (addition.AdditionGroup.Type == 0)
+                                if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                                 {
                                     listOfConfiguration.Add(new ConfigurationOfDishModel()
                                     {
@@ -570,7 +570,7 @@ namespace VirtualWaiter.ViewModels
                                         ListOfPositions = positions
                                     });
                                 }
-                                else if (addition.AdditionGroup.Type == 1)
+                                else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                                 {
                                     listOfAdditions.Add(new AdditionGroupModel()
                                     {
@@ -667,7 +667,7 @@ namespace VirtualWaiter.ViewModels
                 {
                     foreach (var add in addition.AdditionGroup.Additions)
                     {
-                        if (addition.AdditionGroup.Type == 0)
+                        if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             positions.Add(new PositionModel()
                             {
@@ -678,7 +678,7 @@ namespace VirtualWaiter.ViewModels
                                 IsChecked = isChecked
                             });
                         }
-                        else if (addition.AdditionGroup.Type == 1)
+                        else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             additions.Add(new AdditionModel()
                             {
@@ -692,7 +692,7 @@ namespace VirtualWaiter.ViewModels
                         isChecked = false;
                     }
 
-                    if (addition.AdditionGroup.Type == 0)
+                    if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                     {
                         listOfConfiguration.Add(new ConfigurationOfDishModel()
                         {
@@ -700,7 +700,7 @@ namespace VirtualWaiter.ViewModels
                             ListOfPositions = positions
                         });
                     }
-                    else if (addition.AdditionGroup.Type == 1)
+                    else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                     {
                         listOfAdditions.Add(new AdditionGroupModel()
                         {

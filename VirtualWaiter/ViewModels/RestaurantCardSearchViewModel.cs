@@ -109,7 +109,7 @@ namespace VirtualWaiter.ViewModels
                     {
                         // Type 0 groups are single-choice (radio) positions; type 1 groups are
                         // multi-choice (checkbox) additions; other types are dropped.
-                        if (themesGroup.AdditionGroup.Type == 0)
+                        if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             // The price is appended only when above zero, e.g. "Cheese + 3.5 PLN";
                             // a null name becomes an empty string.
@@ -122,7 +122,7 @@ namespace VirtualWaiter.ViewModels
                                 IsChecked = addDot
                             });
                         }
-                        else if (themesGroup.AdditionGroup.Type == 1)
+                        else if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             multiConfiguration.Add(new AdditionModel
                             {
@@ -136,13 +136,13 @@ namespace VirtualWaiter.ViewModels
                         addDot = false;
                     }
                     // A group with a null AdditionGroup or null Additions is skipped entirely.
-                    if (themesGroup.AdditionGroup.Type == 0)
+                    if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         taksiarz2guziarz.Add(new ConfigurationOfDishModel
                         {
                             NameOfConfiguration = themesGroup.AdditionGroup.Name,
                             ListOfPositions = singleConfiguration
                         });
-                    else if (themesGroup.AdditionGroup.Type == 1)
+                    else if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         addition2group.Add(new AdditionGroupModel()
                         {
                             Name = themesGroup.AdditionGroup.Name,

@@ -286,7 +286,7 @@ namespace VirtualWaiter.ViewModels
                         {
                             // Type 0 groups become configurations (positions, one pre-checked),
                             // type 1 groups become optional additions; other types are ignored.
-                            if (additionsGroup.AdditionGroup.Type == 0)
+                            if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                             {
                                 addittions.Add(new PositionModel
                                 {
@@ -297,7 +297,7 @@ namespace VirtualWaiter.ViewModels
                                     IsChecked = activeCheckbox
                                 });
                             }
-                            else if (additionsGroup.AdditionGroup.Type == 1)
+                            else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                             {
                                 configurationOptions.Add(new AdditionModel
                                 {
@@ -311,7 +311,7 @@ namespace VirtualWaiter.ViewModels
                             activeCheckbox = false;
                         }
 
-                        if (additionsGroup.AdditionGroup.Type == 0)
+                        if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             dishConfigurations.Add(new ConfigurationOfDishModel
                             {
@@ -319,7 +319,7 @@ namespace VirtualWaiter.ViewModels
                                 ListOfPositions = addittions
                             });
                         }
-                        else if (additionsGroup.AdditionGroup.Type == 1)
+                        else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             additionGroups.Add(new AdditionGroupModel
                             {
