@@ -90,63 +90,63 @@ namespace VirtualWaiter.ViewModels
                 }
             }
 
-            List<ConfigurationOfDishModel> taksiarz2guziarz = new List<ConfigurationOfDishModel>();
-            List<AdditionGroupModel> addition2group = new List<AdditionGroupModel>();
+            List<ConfigurationOfDishModel> dishConfigurations = new List<ConfigurationOfDishModel>();
+            List<AdditionGroupModel> additionGroups = new List<AdditionGroupModel>();
             // Is true only for the first addition in each group, so that one becomes the
             // preselected radio option.
             bool addDot = true;
 
-            foreach (var themesGroup in item.AdditionsGroupsList) //przedmenu, menu
+            foreach (var additionsGroup in item.AdditionsGroupsList) //przedmenu, menu
             {
                 List<PositionModel> singleConfiguration = new List<PositionModel>();
                 List<AdditionModel> multiConfiguration = new List<AdditionModel>();
                 // Reset for each group, so every single-choice group starts with its own first
                 // option checked.
                 addDot = true;
-                if (themesGroup.AdditionGroup != null && themesGroup.AdditionGroup.Additions != null)
+                if (additionsGroup.AdditionGroup != null && additionsGroup.AdditionGroup.Additions != null)
                 {
-                    foreach (var positions in themesGroup.AdditionGroup.Additions) //checkbox, radio
+                    foreach (var addition in additionsGroup.AdditionGroup.Additions) //checkbox, radio
                     {
                         // Type 0 groups are single-choice (radio) positions; type 1 groups are
                         // multi-choice (checkbox) additions; other types are dropped.
-                        if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
+                        if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             // The price is appended only when above zero, e.g. "Cheese + 3.5 PLN";
                             // a null name becomes an empty string.
                             singleConfiguration.Add(new PositionModel
                             {
-                                Id = (long)positions.Id,
-                                Name = positions.Name,
-                                Price = (decimal)positions.Price,
-                                NameAndPrice = positions.Price > 0 ? $"{positions.Name} + {positions.Price} PLN" : positions.Name ?? "",
+                                Id = (long)addition.Id,
+                                Name = addition.Name,
+                                Price = (decimal)addition.Price,
+                                NameAndPrice = addition.Price > 0 ? $"{addition.Name} + {addition.Price} PLN" : addition.Name ?? "",
                                 IsChecked = addDot
                             });
                         }
-                        else if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
+                        else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             multiConfiguration.Add(new AdditionModel
                             {
-                                Id = positions.Id,
-                                Name = positions.Name,
-                                Price = positions.Price,
-                                NameAndPrice = positions.Price > 0 ? $"{positions.Name} + {positions.Price} PLN" : positions.Name ?? "",
+                                Id = addition.Id,
+                                Name = addition.Name,
+                                Price = addition.Price,
+                                NameAndPrice = addition.Price > 0 ? $"{addition.Name} + {addition.Price} PLN" : addition.Name ?? "",
                             });
                         }
                         // Cleared after any addition, so later positions start unchecked.
                         addDot = false;
                     }
                     // A group with a null AdditionGroup or null Additions is skipped entirely.
-                    if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
-                        taksiarz2guziarz.Add(new ConfigurationOfDishModel
+                    if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
+                        dishConfigurations.Add(new ConfigurationOfDishModel
                         {
-                            NameOfConfiguration = themesGroup.AdditionGroup.Name,
+                            NameOfConfiguration = additionsGroup.AdditionGroup.Name,
                             ListOfPositions = singleConfiguration
                         });
-                    else if (themesGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
-                        addition2group.Add(new AdditionGroupModel()
+                    else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
+                        additionGroups.Add(new AdditionGroupModel()
                         {
-                            Name = themesGroup.AdditionGroup.Name,
-                            Id = (long)themesGroup.AdditionGroupId,
+                            Name = additionsGroup.AdditionGroup.Name,
+                            Id = (long)additionsGroup.AdditionGroupId,
                             Items = multiConfiguration
                         });
                 }
@@ -167,8 +167,8 @@ namespace VirtualWaiter.ViewModels
                 OldPrice = item.Price,
                 ActivePromotion = item.Price > item.PromotionPrice,
                 Delivery = item.Delivery,
-                AdditionsGroup = addition2group,
-                DishConfigurations = taksiarz2guziarz
+                AdditionsGroup = additionGroups,
+                DishConfigurations = dishConfigurations
             });
 
             DishesAllList.Add(new DishModel
@@ -183,8 +183,8 @@ namespace VirtualWaiter.ViewModels
                 OldPrice = item.Price,
                 ActivePromotion = item.Price > item.PromotionPrice,
                 Delivery = item.Delivery,
-                AdditionsGroup = addition2group,
-                DishConfigurations = taksiarz2guziarz
+                AdditionsGroup = additionGroups,
+                DishConfigurations = dishConfigurations
             });
         }
 
