@@ -146,9 +146,9 @@ namespace VirtualWaiter.ViewModels
             {
                 if (p != null)
                 {
-                    if (int.TryParse(p.ToString(), out var ind))
+                    if (int.TryParse(p.ToString(), out var step))
                     {
-                        var newIndex = CurrentCategoryIndex + ind;
+                        var newIndex = CurrentCategoryIndex + step;
                         if (newIndex >= 0 && newIndex < FoodCategories.Count)
                         {
                             CurrentCategoryIndex = newIndex;
@@ -273,8 +273,8 @@ namespace VirtualWaiter.ViewModels
                 foreach (AdditionsGroup additionsGroup in item.AdditionsGroupsList)
                 {
                     bool activeCheckbox = false;
-                    List<PositionModel> addittions = new List<PositionModel>();
-                    List<AdditionModel> configurationOptions = new List<AdditionModel>();
+                    List<PositionModel> positions = new List<PositionModel>();
+                    List<AdditionModel> additions = new List<AdditionModel>();
 
                     // Only the first addition of each group starts checked; the flag is cleared
                     // after every addition.
@@ -288,7 +288,7 @@ namespace VirtualWaiter.ViewModels
                             // type 1 groups become optional additions; other types are ignored.
                             if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                             {
-                                addittions.Add(new PositionModel
+                                positions.Add(new PositionModel
                                 {
                                     Id = addition.Id.Value,
                                     Name = addition.Name,
@@ -299,7 +299,7 @@ namespace VirtualWaiter.ViewModels
                             }
                             else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                             {
-                                configurationOptions.Add(new AdditionModel
+                                additions.Add(new AdditionModel
                                 {
                                     Id = addition.Id,
                                     NameAndPrice = addition.Price > 0 ? string.Format("{0} + {1} PLN", addition.Name, addition.Price) : addition.Name ?? "",
@@ -316,7 +316,7 @@ namespace VirtualWaiter.ViewModels
                             dishConfigurations.Add(new ConfigurationOfDishModel
                             {
                                 NameOfConfiguration = additionsGroup.AdditionGroup.Name,
-                                ListOfPositions = addittions
+                                ListOfPositions = positions
                             });
                         }
                         else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
@@ -325,7 +325,7 @@ namespace VirtualWaiter.ViewModels
                             {
                                 Name = additionsGroup.AdditionGroup.Name,
                                 Id = additionsGroup.AdditionGroupId.Value,
-                                Items = configurationOptions
+                                Items = additions
                             });
                         }
                     }
