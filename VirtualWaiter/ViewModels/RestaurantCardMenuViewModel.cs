@@ -342,7 +342,7 @@ namespace VirtualWaiter.ViewModels
                     }
 
                     // The index changes only when the category Id parses as an int.
-                    if(int.TryParse(((FoodCategory)p).Id.ToString(), out int i))
+                    if(int.TryParse(((FoodCategory)p).Id.ToString(), out _))
                     {
                         if (currentIndex >= 0 && currentIndex < FoodCategories.Count)
                         {
@@ -505,16 +505,16 @@ namespace VirtualWaiter.ViewModels
 
                         if (item.Tags.Value.Dictionary != null)
                         {
-                            // Despite its name, the flag is true once the first tag has been
+                            // needComma turns true once the first tag has been
                             // written, so the separator goes only between tags. For example, tags
                             // "vegan" and "spicy" give "vegan, spicy".
-                            bool first = false;
+                            bool needComma = false;
                             foreach (var tag in item.Tags.Value.Dictionary)
                             {
-                                if (first)
+                                if (needComma)
                                     tags.Append(", ");
                                 tags.Append(tag.Value);
-                                first = true;
+                                needComma = true;
                             }
                         }
 
@@ -642,13 +642,13 @@ namespace VirtualWaiter.ViewModels
 
             if (item.Tags.Value.Dictionary != null)
             {
-                bool first = false;
+                bool needComma = false;
                 foreach (var tag in item.Tags.Value.Dictionary)
                 {
-                    if (first)
+                    if (needComma)
                         tags.Append(", ");
                     tags.Append(tag.Value);
-                    first = true;
+                    needComma = true;
                 }
             }
 
