@@ -259,7 +259,7 @@ namespace VirtualWaiter.ViewModels
             if (IsBusy)
                 return;
             IsBusy = true;
-            ((AppShell)AppShell.Current).Navigation.PushAsync(new ShoppingCardPage());
+            AppShell.Current.Navigation.PushAsync(new ShoppingCardPage());
             IsBusy = false;
         }
 

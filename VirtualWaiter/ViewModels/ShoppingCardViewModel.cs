@@ -74,7 +74,7 @@ namespace VirtualWaiter.ViewModels
 
             try
             {
-                await (Shell.Current as AppShell).Navigation.PushAsync(new DeliveryAndPaymentPage());
+                await Shell.Current.Navigation.PushAsync(new DeliveryAndPaymentPage());
             }
             catch (System.Exception)
             {
