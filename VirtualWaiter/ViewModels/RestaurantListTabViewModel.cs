@@ -160,8 +160,8 @@ namespace VirtualWaiter.ViewModels
                 var status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
                 if (status == PermissionStatus.Granted)
                 {
-                    IEnumerable<Placemark> placemark = await Geocoding.GetPlacemarksAsync(await Geolocation.GetLocationAsync());
-                    Placemark = placemark?.FirstOrDefault();
+                    IEnumerable<Placemark> placemarks = await Geocoding.GetPlacemarksAsync(await Geolocation.GetLocationAsync());
+                    Placemark = placemarks?.FirstOrDefault();
                     // Gives "Locality, Thoroughfare" when a street is known, otherwise just the
                     // locality.
                     SearchText = string.IsNullOrEmpty(Placemark?.Thoroughfare) ? Placemark?.Locality : Placemark?.Locality + ", " + Placemark?.Thoroughfare;

@@ -126,13 +126,13 @@ namespace VirtualWaiter.ViewModels
                     if (address == null)
                         return;
 
-                    IEnumerable<Placemark> placemark = await Geocoding.GetPlacemarksAsync(address);
+                    IEnumerable<Placemark> placemarks = await Geocoding.GetPlacemarksAsync(address);
                     RecentItems.Clear();
                     ListHeader = GetResource("suggestions");
                     StringBuilder sb = new StringBuilder();
                     // Each label is "Locality, Thoroughfare", or just the locality when there is
                     // no street, for example "Gdańsk, Długa".
-                    foreach (Placemark item in placemark)
+                    foreach (Placemark item in placemarks)
                     {
                         sb.Clear();
                         sb.Append(item.Locality);
@@ -203,11 +203,11 @@ namespace VirtualWaiter.ViewModels
 
                     if (status == PermissionStatus.Granted)
                     {
-                        var location1 = await Geolocation.GetLastKnownLocationAsync();
+                        var lastKnownLocation = await Geolocation.GetLastKnownLocationAsync();
 
-                        if (location1 != null)
+                        if (lastKnownLocation != null)
                         {
-                            var placemark = (await Geocoding.GetPlacemarksAsync(location1)).FirstOrDefault();
+                            var placemark = (await Geocoding.GetPlacemarksAsync(lastKnownLocation)).FirstOrDefault();
 
                             if (placemark != null)
                             {
