@@ -386,8 +386,7 @@ namespace VirtualWaiter.ViewModels
                                 // Each setting value is treated as a hex colour and stored as an
                                 // application resource under its key; values that are not valid
                                 // colours are skipped without stopping the rest.
-                                Color color = Color.FromHex(pair.Value);
-                                Application.Current.Resources[pair.Key] = color;
+                                Application.Current.Resources[pair.Key] = Color.FromHex(pair.Value);
                             }
                             catch (Exception)
                             {
@@ -410,14 +409,14 @@ namespace VirtualWaiter.ViewModels
 
         public static string ConvertDistance(string distance)
         {
-            // A distance that fails to parse leaves tempDistance at 0, so it shows as "0 m". From
+            // A distance that fails to parse leaves meters at 0, so it shows as "0 m". From
             // 1000 m up it is shown in km rounded to two places, e.g. "1534" gives "1.53 km";
             // below that the raw metre value is kept, e.g. "850" gives "850 m".
-            double.TryParse(distance, NumberStyles.Any, CultureInfo.InvariantCulture, out double tempDistance);
-            if (tempDistance >= 1000)
-                return $"{Math.Round((tempDistance / 1000), 2)} km";
+            double.TryParse(distance, NumberStyles.Any, CultureInfo.InvariantCulture, out double meters);
+            if (meters >= 1000)
+                return $"{Math.Round((meters / 1000), 2)} km";
             else
-                return $"{tempDistance} m";
+                return $"{meters} m";
         }
     }
 }
