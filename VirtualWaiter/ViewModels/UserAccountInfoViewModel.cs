@@ -115,14 +115,14 @@ namespace VirtualWaiter.ViewModels
         /// Kept in a separate field rather than derived from CzyAktywne, so it changes only when
         /// assigned explicitly.
         /// </summary>
-        private bool czyAktywne;
+        private bool czyAktywneNegative;
 
         public bool CzyAktywneNegative
         {
-            get => this.czyAktywne;
+            get => this.czyAktywneNegative;
             set
             {
-                this.czyAktywne = value;
+                this.czyAktywneNegative = value;
                 OnPropertyChanged("CzyAktywneNegative");
             }
         }

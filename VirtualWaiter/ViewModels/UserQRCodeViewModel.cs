@@ -38,13 +38,13 @@ namespace VirtualWaiter.ViewModels
         /// </summary>
         private readonly string baseUrl = $"{HttpConnection.MainApiUrl}/register/";
 
-        private string textQR;
+        private string textForQRCode;
         public string TextForQRCode
         {
-            get => this.textQR;
+            get => this.textForQRCode;
             set
             {
-                this.textQR = value;
+                this.textForQRCode = value;
                 OnPropertyChanged("TextForQRCode");
             }
         }
