@@ -16,7 +16,7 @@ namespace VirtualWaiter.ViewModels
     public class RegistrationViewModel : ShellNavigationViewModel
     {
         /// <summary>
-        /// Id is stored here rather than in the model and is never set by the shown code.
+        /// Id is stored here rather than in the model and is set by the SMS verification page.
         /// </summary>
         private int id;
         private ZXingScannerPage scanPage;
@@ -279,7 +279,6 @@ namespace VirtualWaiter.ViewModels
                     // already on screen when it starts reporting results.
                     scanner.OnScanResult += ScanPage_OnScanResult;
                     scanPage = scanner;
-                    scanner = null;
                 }
 
 
