@@ -236,7 +236,7 @@ namespace VirtualWaiter.ViewModels
                                     avg = (item.Ratings.RFood.Value + item.Ratings.RDelivery.Value) / 2;
                             }
 
-                            var restaurantModel = (new RestaurantModel
+                            Items.Add(new RestaurantModel
                             {
                                 Name = item.Name,
                                 City = item.Address.City,
@@ -254,8 +254,6 @@ namespace VirtualWaiter.ViewModels
                                 OrderMinimalPrice = GetResource("minimalShort") + " " + item.OrderMinimalPrice + " PLN",
                                 IsDeliveryActive = item.IsDeliveryActive == true,
                             });
-
-                            Items.Add(restaurantModel);
                         }
 
                         // Stable sort: open restaurants come first while keeping the server order

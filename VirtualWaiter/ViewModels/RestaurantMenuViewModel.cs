@@ -158,8 +158,7 @@ namespace VirtualWaiter.ViewModels
 
                 if (CurrentCategoryIndex >= 0 && CurrentCategoryIndex < FoodCategories.Count)
                 {
-                    var selectedCategory = FoodCategories[CurrentCategoryIndex];
-                    await LoadDishesFromCategory(selectedCategory);
+                    await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
                 }
             }
             catch (System.Exception)
@@ -410,8 +409,7 @@ namespace VirtualWaiter.ViewModels
 
                 if (CurrentCategoryIndex >= 0 && CurrentCategoryIndex < FoodCategories.Count)
                 {
-                    var firstCategory = FoodCategories[CurrentCategoryIndex];
-                    await LoadDishesFromCategory(firstCategory);
+                    await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
                 }
             }
             catch (System.Exception)

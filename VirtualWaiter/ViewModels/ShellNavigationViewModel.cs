@@ -173,7 +173,7 @@ namespace VirtualWaiter.ViewModels
 
                     // The page is built but never pushed; only the browser call below is shown to
                     // the user.
-                    var webViewPage = new WebViewPage(uri.AbsoluteUri);
+                    new WebViewPage(uri.AbsoluteUri);
                     await BrowserService.OpenBrowser(uri.AbsoluteUri);
                 }
             }
