@@ -16,7 +16,7 @@ namespace VirtualWaiter.ViewModels
     public class RegistrationViewModel : ShellNavigationViewModel
     {
         /// <summary>
-        /// Id is stored here rather than in the model and is never set by the shown code.
+        /// Id is stored here rather than in the model and is set by the SMS verification page.
         /// </summary>
         private int id;
         private ZXingScannerPage scanPage;
@@ -279,12 +279,11 @@ namespace VirtualWaiter.ViewModels
                     // already on screen when it starts reporting results.
                     scanner.OnScanResult += ScanPage_OnScanResult;
                     scanPage = scanner;
-                    scanner = null;
                 }
 
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }
@@ -416,7 +415,7 @@ namespace VirtualWaiter.ViewModels
                 ScanText = GetResource("someoneRecommendedApp");
                 ScanStatusColor = (Color)Application.Current.Resources["PrimaryColor"];
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

@@ -259,7 +259,7 @@ namespace VirtualWaiter.ViewModels
             if (IsBusy)
                 return;
             IsBusy = true;
-            ((AppShell)AppShell.Current).Navigation.PushAsync(new ShoppingCardPage());
+            AppShell.Current.Navigation.PushAsync(new ShoppingCardPage());
             IsBusy = false;
         }
 
@@ -342,7 +342,7 @@ namespace VirtualWaiter.ViewModels
                     }
 
                     // The index changes only when the category Id parses as an int.
-                    if(int.TryParse(((FoodCategory)p).Id.ToString(), out int i))
+                    if(int.TryParse(((FoodCategory)p).Id.ToString(), out _))
                     {
                         if (currentIndex >= 0 && currentIndex < FoodCategories.Count)
                         {
@@ -358,7 +358,7 @@ namespace VirtualWaiter.ViewModels
                     ListOfDishesForCurrentCategory = DishGroupsForCategories[currentCategoryIndex];
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
                 return;
@@ -400,7 +400,7 @@ namespace VirtualWaiter.ViewModels
                 else
                     HeaderHeight = 40;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
                 return;
@@ -505,16 +505,16 @@ namespace VirtualWaiter.ViewModels
 
                         if (item.Tags.Value.Dictionary != null)
                         {
-                            // Despite its name, the flag is true once the first tag has been
+                            // needComma turns true once the first tag has been
                             // written, so the separator goes only between tags. For example, tags
                             // "vegan" and "spicy" give "vegan, spicy".
-                            bool first = false;
+                            bool needComma = false;
                             foreach (var tag in item.Tags.Value.Dictionary)
                             {
-                                if (first)
+                                if (needComma)
                                     tags.Append(", ");
                                 tags.Append(tag.Value);
-                                first = true;
+                                needComma = true;
                             }
                         }
 
@@ -537,7 +537,7 @@ namespace VirtualWaiter.ViewModels
                                     // Type 0 groups become configurations whose positions carry a
                                     // checked state. Type 1 groups become optional additions.
                                     // Groups of any other type are not added.
-                                    if (addition.AdditionGroup.Type == 0)
+                                    if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                                     {
                                         positions.Add(new PositionModel()
                                         {
@@ -548,7 +548,7 @@ namespace VirtualWaiter.ViewModels
                                             IsChecked = isChecked
                                         });
                                     }
-                                    else if (addition.AdditionGroup.Type == 1)
+                                    else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                                     {
                                         additions.Add(new AdditionModel()
                                         {
@@ -562,7 +562,7 @@ namespace VirtualWaiter.ViewModels
                                     isChecked = false;
                                 }
 
-                                if (addition.AdditionGroup.Type == 0)
+                                if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                                 {
                                     listOfConfiguration.Add(new ConfigurationOfDishModel()
                                     {
@@ -570,7 +570,7 @@ namespace VirtualWaiter.ViewModels
                                         ListOfPositions = positions
                                     });
                                 }
-                                else if (addition.AdditionGroup.Type == 1)
+                                else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                                 {
                                     listOfAdditions.Add(new AdditionGroupModel()
                                     {
@@ -642,13 +642,13 @@ namespace VirtualWaiter.ViewModels
 
             if (item.Tags.Value.Dictionary != null)
             {
-                bool first = false;
+                bool needComma = false;
                 foreach (var tag in item.Tags.Value.Dictionary)
                 {
-                    if (first)
+                    if (needComma)
                         tags.Append(", ");
                     tags.Append(tag.Value);
-                    first = true;
+                    needComma = true;
                 }
             }
 
@@ -667,7 +667,7 @@ namespace VirtualWaiter.ViewModels
                 {
                     foreach (var add in addition.AdditionGroup.Additions)
                     {
-                        if (addition.AdditionGroup.Type == 0)
+                        if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             positions.Add(new PositionModel()
                             {
@@ -678,7 +678,7 @@ namespace VirtualWaiter.ViewModels
                                 IsChecked = isChecked
                             });
                         }
-                        else if (addition.AdditionGroup.Type == 1)
+                        else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             additions.Add(new AdditionModel()
                             {
@@ -692,7 +692,7 @@ namespace VirtualWaiter.ViewModels
                         isChecked = false;
                     }
 
-                    if (addition.AdditionGroup.Type == 0)
+                    if (addition.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                     {
                         listOfConfiguration.Add(new ConfigurationOfDishModel()
                         {
@@ -700,7 +700,7 @@ namespace VirtualWaiter.ViewModels
                             ListOfPositions = positions
                         });
                     }
-                    else if (addition.AdditionGroup.Type == 1)
+                    else if (addition.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                     {
                         listOfAdditions.Add(new AdditionGroupModel()
                         {
@@ -795,7 +795,7 @@ namespace VirtualWaiter.ViewModels
                 CurrentCategoryIndex = 0;
                 await LoadAllDishes();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("cannotLoadData"), GetResource("ok"));
                 return;

@@ -160,8 +160,8 @@ namespace VirtualWaiter.ViewModels
                 var status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
                 if (status == PermissionStatus.Granted)
                 {
-                    IEnumerable<Placemark> placemark = await Geocoding.GetPlacemarksAsync(await Geolocation.GetLocationAsync());
-                    Placemark = placemark?.FirstOrDefault();
+                    IEnumerable<Placemark> placemarks = await Geocoding.GetPlacemarksAsync(await Geolocation.GetLocationAsync());
+                    Placemark = placemarks?.FirstOrDefault();
                     // Gives "Locality, Thoroughfare" when a street is known, otherwise just the
                     // locality.
                     SearchText = string.IsNullOrEmpty(Placemark?.Thoroughfare) ? Placemark?.Locality : Placemark?.Locality + ", " + Placemark?.Thoroughfare;
@@ -236,7 +236,7 @@ namespace VirtualWaiter.ViewModels
                                     avg = (item.Ratings.RFood.Value + item.Ratings.RDelivery.Value) / 2;
                             }
 
-                            var restaurantModel = (new RestaurantModel
+                            Items.Add(new RestaurantModel
                             {
                                 Name = item.Name,
                                 City = item.Address.City,
@@ -254,8 +254,6 @@ namespace VirtualWaiter.ViewModels
                                 OrderMinimalPrice = GetResource("minimalShort") + " " + item.OrderMinimalPrice + " PLN",
                                 IsDeliveryActive = item.IsDeliveryActive == true,
                             });
-
-                            Items.Add(restaurantModel);
                         }
 
                         // Stable sort: open restaurants come first while keeping the server order
@@ -275,7 +273,7 @@ namespace VirtualWaiter.ViewModels
                 if (string.IsNullOrEmpty(searchText))
                     SearchText = GetResource("findRestaurant");
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("oops"), GetResource("ok"));
             }

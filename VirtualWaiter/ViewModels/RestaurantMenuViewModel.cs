@@ -146,9 +146,9 @@ namespace VirtualWaiter.ViewModels
             {
                 if (p != null)
                 {
-                    if (int.TryParse(p.ToString(), out var ind))
+                    if (int.TryParse(p.ToString(), out var step))
                     {
-                        var newIndex = CurrentCategoryIndex + ind;
+                        var newIndex = CurrentCategoryIndex + step;
                         if (newIndex >= 0 && newIndex < FoodCategories.Count)
                         {
                             CurrentCategoryIndex = newIndex;
@@ -158,11 +158,10 @@ namespace VirtualWaiter.ViewModels
 
                 if (CurrentCategoryIndex >= 0 && CurrentCategoryIndex < FoodCategories.Count)
                 {
-                    var selectedCategory = FoodCategories[CurrentCategoryIndex];
-                    await LoadDishesFromCategory(selectedCategory);
+                    await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), "Nieoczekiwany błąd.", GetResource("ok"));
             }
@@ -273,8 +272,8 @@ namespace VirtualWaiter.ViewModels
                 foreach (AdditionsGroup additionsGroup in item.AdditionsGroupsList)
                 {
                     bool activeCheckbox = false;
-                    List<PositionModel> addittions = new List<PositionModel>();
-                    List<AdditionModel> configurationOptions = new List<AdditionModel>();
+                    List<PositionModel> positions = new List<PositionModel>();
+                    List<AdditionModel> additions = new List<AdditionModel>();
 
                     // Only the first addition of each group starts checked; the flag is cleared
                     // after every addition.
@@ -286,9 +285,9 @@ namespace VirtualWaiter.ViewModels
                         {
                             // Type 0 groups become configurations (positions, one pre-checked),
                             // type 1 groups become optional additions; other types are ignored.
-                            if (additionsGroup.AdditionGroup.Type == 0)
+                            if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                             {
-                                addittions.Add(new PositionModel
+                                positions.Add(new PositionModel
                                 {
                                     Id = addition.Id.Value,
                                     Name = addition.Name,
@@ -297,9 +296,9 @@ namespace VirtualWaiter.ViewModels
                                     IsChecked = activeCheckbox
                                 });
                             }
-                            else if (additionsGroup.AdditionGroup.Type == 1)
+                            else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                             {
-                                configurationOptions.Add(new AdditionModel
+                                additions.Add(new AdditionModel
                                 {
                                     Id = addition.Id,
                                     NameAndPrice = addition.Price > 0 ? string.Format("{0} + {1} PLN", addition.Name, addition.Price) : addition.Name ?? "",
@@ -311,21 +310,21 @@ namespace VirtualWaiter.ViewModels
                             activeCheckbox = false;
                         }
 
-                        if (additionsGroup.AdditionGroup.Type == 0)
+                        if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Configuration)
                         {
                             dishConfigurations.Add(new ConfigurationOfDishModel
                             {
                                 NameOfConfiguration = additionsGroup.AdditionGroup.Name,
-                                ListOfPositions = addittions
+                                ListOfPositions = positions
                             });
                         }
-                        else if (additionsGroup.AdditionGroup.Type == 1)
+                        else if (additionsGroup.AdditionGroup.Type == (long)AdditionGroupType.Selection)
                         {
                             additionGroups.Add(new AdditionGroupModel
                             {
                                 Name = additionsGroup.AdditionGroup.Name,
                                 Id = additionsGroup.AdditionGroupId.Value,
-                                Items = configurationOptions
+                                Items = additions
                             });
                         }
                     }
@@ -410,11 +409,10 @@ namespace VirtualWaiter.ViewModels
 
                 if (CurrentCategoryIndex >= 0 && CurrentCategoryIndex < FoodCategories.Count)
                 {
-                    var firstCategory = FoodCategories[CurrentCategoryIndex];
-                    await LoadDishesFromCategory(firstCategory);
+                    await LoadDishesFromCategory(FoodCategories[CurrentCategoryIndex]);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(GetResource("error"), GetResource("cannotLoadData"), GetResource("ok"));
             }
