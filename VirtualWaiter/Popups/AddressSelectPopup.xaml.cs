@@ -27,9 +27,9 @@ namespace VirtualWaiter.Popups
         /// Call after construction; rows are appended to any already in Items, so calling twice
         /// lists the same addresses twice.
         /// </summary>
-        public void Init(List<AddressModel> additions)
+        public void Init(List<AddressModel> addresses)
         {
-            additions.ForEach(a =>
+            addresses.ForEach(a =>
             {
                 viewModel.Items.Add(a);
             });
