@@ -49,14 +49,14 @@ namespace VirtualWaiter.Views
 
             // This is true when every cart dish allows delivery, and also when the cart is empty,
             // since Any on an empty sequence is false.
-            var isCartWithoutDeliveryToAddress = !(DatabaseHelper.GetAllUserDishesFromShoppingCard().Any(x => !x.Delivery));
+            var isCartDeliverableToAddress = !(DatabaseHelper.GetAllUserDishesFromShoppingCard().Any(x => !x.Delivery));
 
             RadioButton lastDeliveryMethod = null;
 
             foreach (var item in viewModel.DeliveryMethods)
             {
                 // The address option is flagged when at least one dish cannot be delivered.
-                var needAddressValidation = !isCartWithoutDeliveryToAddress && item.Type == "delivery_address";
+                var needAddressValidation = !isCartDeliverableToAddress && item.Type == "delivery_address";
                 if (needAddressValidation)
                 {
                     // These view-model flags are only ever set to true here and are never cleared
