@@ -43,7 +43,7 @@ namespace VirtualWaiter.Views
                 shell.ViewModel.AreButtonsVisible = true;
                 shell.ViewModel.WelcomeHeaderText = ShellNavigationViewModel.GetResource("welcome") + "!";
 
-                // Null until a guest login has been saved; line 90 stores it so later logouts
+                // Null until a guest login has been saved; the Set below stores it so later logouts
                 // reuse the same guest login.
                 var login = Preferences.Get("GuestLogin", null);
                 var data = new PostAuthGuestRequest { Login = login };
