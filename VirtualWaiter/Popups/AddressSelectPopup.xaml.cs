@@ -52,7 +52,7 @@ namespace VirtualWaiter.Popups
                 // finishes.
                 PopupNavigation.Instance.PopAsync(true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
@@ -74,7 +74,7 @@ namespace VirtualWaiter.Popups
             {
                 await PopupNavigation.Instance.PopAsync(true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
@@ -95,7 +95,7 @@ namespace VirtualWaiter.Popups
                 // Passes null as the EventArgs; handlers must not read it.
                 this.Confirmed?.Invoke(this, null);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }

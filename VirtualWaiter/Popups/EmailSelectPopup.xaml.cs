@@ -42,7 +42,7 @@ namespace VirtualWaiter.Popups
             {
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
             }
-            catch(Exception ex)
+            catch(Exception)
             {
 
             }
@@ -79,7 +79,7 @@ namespace VirtualWaiter.Popups
                 Confirmed?.Invoke(this, null);
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(ShellNavigationViewModel.GetResource("error"), ShellNavigationViewModel.GetResource("oops"), ShellNavigationViewModel.GetResource("ok"));
             }
