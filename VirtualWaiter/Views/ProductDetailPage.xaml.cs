@@ -64,7 +64,7 @@ namespace VirtualWaiter.Views
                     Margin = new Thickness(0, 8, 0, 0),
                 };
 
-                label.SetBinding(Label.TextProperty, $"{nameof(configurationOfDish.NameOfConfiguration)}");
+                label.SetBinding(Label.TextProperty, nameof(configurationOfDish.NameOfConfiguration));
                 dishConfigurationsStackLayout.Children.Add(label);
 
                 foreach (var item in configurationOfDish.ListOfPositions)
