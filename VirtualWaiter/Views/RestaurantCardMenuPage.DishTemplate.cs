@@ -11,7 +11,7 @@ namespace VirtualWaiter.Views
         {
 
             InitializeComponent();
-            // The binding context is set after InitializeComponent, so bindings declared in XAML
+            // The binding context is set after InitializeComponent, so the bindings made there
             // resolve against this view model.
             BindingContext = viewModel;
             

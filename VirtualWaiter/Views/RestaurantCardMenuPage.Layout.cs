@@ -119,8 +119,7 @@ namespace VirtualWaiter.Views
             Zakladki.SelectionChanged += Zakladki_SelectionChanged;
             Zakladki.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
             Zakladki.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-            var tabTemplate = CreateChipTemplate();
-            Zakladki.ItemTemplate = tabTemplate;
+            Zakladki.ItemTemplate = CreateChipTemplate();
             mainGrid.Children.Add(Zakladki);
 
             // Categories
@@ -134,8 +133,7 @@ namespace VirtualWaiter.Views
             Kategorie.SelectionChanged += Kategorie_SelectionChanged;
             Kategorie.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
             Kategorie.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-            var categoryTemplate = CreateCategoryTabTemplate();
-            Kategorie.ItemTemplate = categoryTemplate;
+            Kategorie.ItemTemplate = CreateCategoryTabTemplate();
             mainGrid.Children.Add(Kategorie);
 
             // Dishes
@@ -144,8 +142,7 @@ namespace VirtualWaiter.Views
             ListTest.HasUnevenRows = true;
             ListTest.ItemTapped += ListTest_ItemTapped;
             ListTest.SetBinding(ListView.ItemsSourceProperty, "ListOfDishesForCurrentCategory");
-            var dishTemplate = CreateMenuItemTemplate();
-            ListTest.ItemTemplate = dishTemplate;
+            ListTest.ItemTemplate = CreateMenuItemTemplate();
             mainGrid.Children.Add(ListTest);
 
             // View switch button

@@ -30,7 +30,6 @@ namespace VirtualWaiter.Views
             InitializeComponent();
 
 
-            _ = Shell.Current;
             // Any change to the shopping cart refreshes the badge, including while this page is
             // not shown.
             DatabaseHelper.ShoppingCardChanged += (s, e) =>
@@ -141,7 +140,7 @@ namespace VirtualWaiter.Views
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -167,7 +166,7 @@ namespace VirtualWaiter.Views
                 ListTest.ItemsSource = viewModel.ListOfDishesForCurrentCategory;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -178,8 +177,6 @@ namespace VirtualWaiter.Views
                 return;
 
             viewModel.IsBusy = true;
-
-            var valueToggled = e.Value;
 
             viewModel.IsBusy = false;
 
@@ -211,7 +208,7 @@ namespace VirtualWaiter.Views
                         FontSize = 14
                     };
 
-                    radioButton.BindingContext = position as PositionModel;
+                    radioButton.BindingContext = position;
                     radioButton.SetBinding(RadioButton.ContentProperty, new Binding("NameAndPrice"));
                     // IsChecked is bound to the position, so the chosen variant is stored on the
                     // dish model rather than on the control.
@@ -244,7 +241,7 @@ namespace VirtualWaiter.Views
                         CheckboxColor = Color.Black,
                         TextColor = Color.Black,
                     };
-                    checkbox.BindingContext = PozycjaZestawu as AdditionModel;
+                    checkbox.BindingContext = PozycjaZestawu;
                     checkbox.SetBinding(CheckboxWithText.TextProperty, new Binding("NameAndPrice"));
                     checkbox.SetBinding(CheckboxWithText.IsCheckedProperty, new Binding("IsChecked"));
 
@@ -414,7 +411,7 @@ namespace VirtualWaiter.Views
                     }
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
                 finally
