@@ -16,29 +16,29 @@ namespace VirtualWaiter.Views
             viewModel.Id = id;
         }
 
-        private void Button_Clicked_1(object sender, EventArgs e)
+        private void CloseButton_Clicked(object sender, EventArgs e)
         {
             Navigation.PopAsync();
         }
 
-        private async void Button_Clicked(object sender, EventArgs e)
+        private async void ConfirmButton_Clicked(object sender, EventArgs e)
         {
-            var m = await viewModel.Auth(viewModel.Id, Code.Text);
+            var response = await viewModel.Auth(viewModel.Id, Code.Text);
             // Only status 200 closes the page; any other status shows the server's message and
             // keeps the screen open for another try.
-            if(m.Status == 200)
+            if(response.Status == 200)
             {
-                await DisplayAlert("Informacja", m.Data, "Ok");
+                await DisplayAlert("Informacja", response.Data, "Ok");
                 await Navigation.PopAsync();
             }
             else
-                await DisplayAlert("Informacja", m.Data, "Ok");
+                await DisplayAlert("Informacja", response.Data, "Ok");
         }
 
-        private async void Button_Clicked_2(object sender, EventArgs e)
+        private async void ResendButton_Clicked(object sender, EventArgs e)
         {
-            var m = await viewModel.AuthAgain(viewModel.Id);
-            await DisplayAlert("Informacja", m.Data, "Ok");
+            var response = await viewModel.AuthAgain(viewModel.Id);
+            await DisplayAlert("Informacja", response.Data, "Ok");
         }
     }
 }
