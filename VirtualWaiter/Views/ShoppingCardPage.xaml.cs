@@ -37,11 +37,11 @@ namespace VirtualWaiter.Views
         /// </summary>
         async Task CheckAndHideButtons()
         {
-            var item = viewModel.Items;
-            if (item is null)
+            var items = viewModel.Items;
+            if (items is null)
                 return;
 
-            if(item.Count == 0)
+            if(items.Count == 0)
             {
                 // The notice starts transparent and 480 units to the right so it fades and bounces
                 // into place.
@@ -51,12 +51,12 @@ namespace VirtualWaiter.Views
 
                 // The footer holds the total and the submit button; it is only faded out, never
                 // set invisible.
-                var hideTempButton = (VisualElement)listType.Footer;
+                var footer = (VisualElement)listType.Footer;
 
                 await Task.WhenAll(
                     emptyShoppingCard.FadeTo(1, 500, Easing.CubicOut),
                     emptyShoppingCard.TranslateTo(0, 0, 1000, Easing.BounceOut),
-                    hideTempButton?.FadeTo(0, 500, Easing.Linear));
+                    footer?.FadeTo(0, 500, Easing.Linear));
             }
 
         }
