@@ -10,7 +10,7 @@ namespace VirtualWaiter.Views.TabbedVersion
 {    
     public partial class RestaurantCardMenuTabPage : ContentPage
     {
-        private sealed partial class cf
+        private sealed partial class CardTemplate
         {
             internal object[] parentValues;
 
