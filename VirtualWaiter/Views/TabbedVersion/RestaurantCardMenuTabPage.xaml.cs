@@ -55,8 +55,8 @@ namespace VirtualWaiter.Views.TabbedVersion
 
                 // Assumes the main page is a NavigationPage whose root is AppTabbedPage; any other
                 // shell throws here.
-                AppTabbedPage sravnin = (AppTabbedPage)((NavigationPage)Xamarin.Forms.Application.Current.MainPage).RootPage;
-                viewModel.RestaurantName = sravnin.GetViewModel().SelectedRestaurantName;
+                AppTabbedPage tabbedPage = (AppTabbedPage)((NavigationPage)Xamarin.Forms.Application.Current.MainPage).RootPage;
+                viewModel.RestaurantName = tabbedPage.GetViewModel().SelectedRestaurantName;
 
                 needSelectRestaurantView.IsVisible = false;
                 NeedLogin.IsVisible = false;
@@ -94,8 +94,7 @@ namespace VirtualWaiter.Views.TabbedVersion
                     Kategorie.SelectedItem = viewModel.FoodCategorie;
                 }
 
-                bool checkPromo = await viewModel.CheckPromo();
-                Promo.IsVisible = checkPromo;
+                Promo.IsVisible = await viewModel.CheckPromo();
 
                 viewModel.IsBusy = false;
             }
