@@ -312,17 +312,17 @@ namespace VirtualWaiter.Views.TabbedVersion
             CardImage cardImage = (CardImage)((Grid)((CardButton)sender).Parent.Parent.Parent).Children[0];
             StackLayout dishConfigurationsStackLayout = (StackLayout)((StackLayout)((ScrollView)((Grid)((CardButton)sender).Parent.Parent.Parent).Children[1]).Content).Children[0];
             StackLayout additionsStackLayout = (StackLayout)((StackLayout)((ScrollView)((Grid)((CardButton)sender).Parent.Parent.Parent).Children[1]).Content).Children[1];
-            CardStackLayout name = (CardStackLayout)((Grid)((CardButton)sender).Parent.Parent.Parent).Children[2];
+            CardStackLayout contentLayout = (CardStackLayout)((Grid)((CardButton)sender).Parent.Parent.Parent).Children[2];
             CardButton button = ((CardButton)sender);
             DishModel contxt = (DishModel)((CardButton)sender).BindingContext;
             // Kafelek jest zmniejszony
-            if (cardImage.state == State.NORMAL && name.state == State.NORMAL && button.state == State.NORMAL)
+            if (cardImage.state == State.NORMAL && contentLayout.state == State.NORMAL && button.state == State.NORMAL)
             {
                 // The three animations run together, and the option controls are built only after
                 // all of them have finished.
                 await Task.WhenAll(
                        cardImage.TransformTo(0.4),
-                       name.TransformTo(0.5, cardImage),
+                       contentLayout.TransformTo(0.5, cardImage),
                        button.SmallState()
                 );
 
@@ -351,13 +351,13 @@ namespace VirtualWaiter.Views.TabbedVersion
                 }
             }
             // Kafelek jest normalnej wielkości
-            else if (cardImage.state == State.SMALL && name.state == State.SMALL && button.state == State.SMALL)
+            else if (cardImage.state == State.SMALL && contentLayout.state == State.SMALL && button.state == State.SMALL)
             {
                 // The option controls are removed only after the card has shrunk back, so each
                 // expansion rebuilds them from the current DishModel.
                 await Task.WhenAll(
                        cardImage.TransformTo(),
-                       name.TransformTo(),
+                       contentLayout.TransformTo(),
                        button.NormalState()
                 );
                 dishConfigurationsStackLayout.Children.Clear();
