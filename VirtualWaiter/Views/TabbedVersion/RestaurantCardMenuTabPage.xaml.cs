@@ -366,9 +366,9 @@ namespace VirtualWaiter.Views.TabbedVersion
         }
 
         /// <summary>
-        /// Tapping the label flips the switch and swaps the views the same way the switch does.
+        /// Tapping the switch button flips it and swaps the views the same way the switch does.
         /// </summary>
-        void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        void SwitchButton_Tapped(object sender, EventArgs e)
         {
             if (!switchButton.Checked)
             {
