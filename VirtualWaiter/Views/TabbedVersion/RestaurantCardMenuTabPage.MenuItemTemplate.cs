@@ -175,11 +175,10 @@ namespace VirtualWaiter.Views.TabbedVersion
                 grid.Children.Add(details);
 
                 // Each call builds a new cell tree, so no views are shared between rows.
-                var cell = new ViewCell
+                return new ViewCell
                 {
                     View = grid
                 };
-                return cell;
             }
         }
     }
