@@ -41,9 +41,9 @@ namespace VirtualWaiter.Views.TabbedVersion
             }
             else
             {
-                foreach (var i in viewModel.AllItems)
+                foreach (var item in viewModel.AllItems)
                 {
-                    viewModel.Items.Add(i);
+                    viewModel.Items.Add(item);
                 }
             }
 
