@@ -5,7 +5,7 @@ namespace VirtualWaiter.Views
 {
     public partial class OrderSubmitPage : ContentPage
     {
-        private void InitializeComponentAtRuntime()
+        private void __InitComponentRuntime()
         {
             global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::VirtualWaiter.Views.OrderSubmitPage));
             // Fields are resolved by their x:Name after loading, so they stay null if the XAML
