@@ -111,11 +111,14 @@ namespace AndroidHost
                         var code = command.Trim().Substring(5);
                         var scanner = looper.Send(() => Shell.Current.CurrentPage as ZXing.Net.Mobile.Forms.ZXingScannerPage);
                         if (scanner == null)
+                        {
                             Console.WriteLine("no camera is open");
+                            break;
+                        }
                         // As a camera does, the code is read on several frames in a row, off the UI thread.
                         try
                         {
-                            for (var frame = 0; scanner != null && frame < 3; frame++)
+                            for (var frame = 0; frame < 3; frame++)
                                 scanner.RaiseScanResult(new ZXing.Result(code, null, null, ZXing.BarcodeFormat.QR_CODE));
                         }
                         catch (Exception e)
